@@ -1,0 +1,10 @@
+namespace SELDANOR.WhaleRider.Contracts;
+
+/// <summary>
+/// SUCCESS is the default value of this enum.
+/// </summary>
+public enum UndeploymentStatus
+{
+    SUCCESS,
+    FAILED
+}

@@ -1,0 +1,8 @@
+namespace  SELDANOR.WhaleRider.Lang.Core;
+/// <summary>
+/// Produces completion items for a cursor position from an already bound document.
+/// </summary>
+public interface ICompletionCoordinator
+{
+    IEnumerable<OmniSharp.Extensions.LanguageServer.Protocol.Models.CompletionItem> Complete(SchemaBindingContext bindingResult, OmniSharp.Extensions.LanguageServer.Protocol.Models.Position cursor);
+}

@@ -1,0 +1,13 @@
+namespace SELDANOR.WhaleRider.Lang.Core;
+
+/// <summary>
+/// Binding outcome; UNRESOLVED means YAML exists but no schema match was found.
+/// </summary>
+public enum SchemaBindingState
+{
+    // Something must be existing in YAML and schema.
+    RESOLVED,
+    // YAML must be present
+    UNRESOLVED,
+    INVALID
+}
