@@ -1,0 +1,7 @@
+namespace SELDANOR.Framework.Common.Types;
+
+public enum SortDirectionEnum
+{
+    Asc,
+    Desc
+}
