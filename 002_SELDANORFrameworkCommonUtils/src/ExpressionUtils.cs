@@ -1,5 +1,6 @@
 using FastDeepCloner;
 using Newtonsoft.Json;
+using SELDANOR.Framework.Common.Types;
 using System.Collections.Concurrent;
 using System.Linq.Dynamic.Core;
 using System.Linq.Expressions;

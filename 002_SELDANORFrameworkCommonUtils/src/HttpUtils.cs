@@ -1,3 +1,4 @@
+using Polly;
 using SELDANOR.Framework.Common.Types.Interfaces;
 using System.Diagnostics.CodeAnalysis;
 using System.Net;

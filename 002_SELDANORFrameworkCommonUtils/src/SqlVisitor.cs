@@ -141,7 +141,7 @@ public sealed class SqlVisitor : ExpressionVisitor
         return lambda.Compile().DynamicInvoke([]);
     }
 
-    private static string GetSqlOperator(ExpressionType type)
+    internal static string GetSqlOperator(ExpressionType type)
     {
         string sqlOperator = type switch
         {

@@ -4,7 +4,6 @@ using System.Linq.Expressions;
 using Microsoft.IdentityModel.Tokens;
 using SELDANOR.Framework.Common.Types;
 using SELDANOR.Framework.Common.Types.Dtos;
-using SELDANOR.Framework.Common.Types.Exceptions;
 using SELDANOR.Framework.Common.Types.Interfaces;
 using SELDANOR.Framework.DataBase.Interface;
 using SELDANOR.Framework.Service.Utils.Utils;

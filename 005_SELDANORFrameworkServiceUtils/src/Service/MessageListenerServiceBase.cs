@@ -1,4 +1,3 @@
-using SELDANOR.Framework.Common.Types.Exceptions;
 using SELDANOR.Framework.Common.Types.Interfaces;
 using SELDANOR.Framework.EventHandling.Interface;
 using SELDANOR.Framework.Messaging.Interface;

@@ -3,7 +3,6 @@ using SELDANOR.Framework.Common.Types;
 using SELDANOR.Framework.Common.Types.Dtos;
 using SELDANOR.Framework.Common.Utils;
 using SELDANOR.Framework.DataBase.Interface;
-using SELDANOR.Framework.DataBase.Interface.Utils;
 using System.Linq.Expressions;
 
 namespace SELDANOR.Framework.Service.Utils.Utils

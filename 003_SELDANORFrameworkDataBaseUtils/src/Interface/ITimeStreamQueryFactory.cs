@@ -1,0 +1,6 @@
+namespace SELDANOR.Framework.DataBase.Interface;
+
+public interface ITimeStreamQueryFactory
+{
+    ITimeStreamQueryBase Get();
+}

@@ -1,0 +1,6 @@
+namespace SELDANOR.Framework.Messaging.Interface;
+
+public interface IMessageConsumer<T>
+{
+    Task RunAsync(T message, CancellationToken cancalationToken);
+}

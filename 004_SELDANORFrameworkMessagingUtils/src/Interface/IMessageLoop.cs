@@ -1,0 +1,7 @@
+namespace SELDANOR.Framework.Messaging.Interface;
+
+public interface IMessageLoop
+{
+    Task StartAsync();
+    Task StopAsync();
+}

@@ -1,0 +1,6 @@
+namespace SELDANOR.Framework.EventHandling.Interface;
+
+public interface IEventHandler<T, TReturn>
+{
+    Task<TReturn> RunAsync(T evt, CancellationToken cancellationToken);
+}

@@ -1,0 +1,6 @@
+namespace SELDANOR.Framework.Service.Interface;
+
+public interface ILambdaRunner
+{
+    Task<object> RunAsync(string name, Dictionary<string, string> args);
+}

@@ -1,0 +1,7 @@
+namespace SELDANOR.Framework.Service.Interface;
+
+public interface IListenerService
+{
+    Task StartAsync();
+    Task StopAsync();
+}

@@ -1,0 +1,7 @@
+namespace SELDANOR.Framework.Service.Interface;
+
+public interface IMessageListenerService
+{
+    Task StartAsync();
+    Task StopAsync();
+}
