@@ -88,12 +88,12 @@ public class IndicatorConfig : IIndicatorConfig
     public Interval? EvaluationInterval { get; set; }
 
     /// <summary>
-    /// Takes the smaller of the evaluation interval and the effective interval by their integer
-    /// enum values. This assumes that a lower value means a finer period. When EvaluationInterval
-    /// is null, the effective interval is used.
+    /// Takes the finer of the evaluation interval and the effective interval by their integer
+    /// enum values. Interval runs from MONTH = 0 to ONE_MINUTE = 11, so a higher value means a
+    /// finer period. When EvaluationInterval is null, the effective interval is used.
     /// </summary>
     [JsonIgnore]
     public Interval EffectiveEvaluationInterval => EvaluationInterval is { } ei
-        ? (Interval)Math.Min((int)EffectiveInterval, (int)ei)
+        ? (Interval)Math.Max((int)EffectiveInterval, (int)ei)
         : EffectiveInterval;
 }

@@ -1,6 +1,7 @@
 using SELDANOR.Framework.Common.Types;
 using SELDANOR.Framework.Common.Types.Dtos;
 using SELDANOR.WhaleRider.Types.Schema;
+using SELDANOR.WhaleRider.Types.RunTime;
 
 namespace SELDANOR.WhaleRider.Types.Backtest;
 

@@ -63,11 +63,13 @@ namespace SELDANOR.WhaleRider.Types.Schema
     public sealed class SchemaFieldAttribute : Attribute
     {
         public string Name { get; }
-        public SchemaStructureKind Kind { get; }
-        public bool IsRequired { get; }
+        public SchemaStructureKind Kind { get; set; }
+        public bool IsRequired { get; set; }
         public bool IsExpression { get; }
         public bool IsIdentifier { get; }
         public int Precedence { get; }
+        public int ID { get; set; }
+        public bool IsNullableRequired { get; set; }
         /// <summary>
         /// Only name and kind are mandatory. A field is required by default and is neither an
         /// expression nor an identifier.
@@ -81,6 +83,20 @@ namespace SELDANOR.WhaleRider.Types.Schema
             IsRequired = isRequired;
             IsExpression = isExpression;
             IsIdentifier = isIdentifier;
+        }
+
+        /// <summary>
+        /// A field given no kind is a scalar.
+        /// </summary>
+        public SchemaFieldAttribute(string name, bool required = true)
+            : this(name, SchemaStructureKind.SCALAR, required)
+        {
+        }
+
+        public SchemaFieldAttribute(string name, SchemaStructureKind kind, bool required, int order,
+            bool expressionValue = false)
+            : this(name, kind, required, expressionValue, false, order)
+        {
         }
     }
 

@@ -369,7 +369,7 @@ namespace SELDANOR.WhaleRider.Types.Utils
                 _ => default
             };
 
-            return true;
+            return unit is 'D' or 'H' or 'M';
         }
 
         /// <summary>
@@ -852,7 +852,7 @@ namespace SELDANOR.WhaleRider.Types.Utils
             { typeof(RunTime.DelistEventDto), DataDomain.DELIST },
 
             // Portfolio
-            { typeof(RunTime.PositionDto), DataDomain.POSITION },
+            { typeof(Backtest.PositionDto), DataDomain.POSITION },
             
             // Index
             { typeof(RunTime.IndexEventDto), DataDomain.INDEX }
