@@ -36,7 +36,7 @@ namespace SELDANOR.Framework.Service.Utils.DI
         {
             container.RegisterType<IBusinessLogic, TBusinessLogic>(registrationName,
                                                               new ContainerControlledLifetimeManager(),
-                                                              injectionConstructor);
+                                                              injectionConstructor is null ? [] : [injectionConstructor]);
         }
 
         public static void RegisterDataFetcher<TDataFetcher, TRes>(this IUnityContainer container, string registrationName, InjectionConstructor injectionConstructor = null)
@@ -45,7 +45,7 @@ namespace SELDANOR.Framework.Service.Utils.DI
         {           
             container.RegisterType<IDataFetcher<TRes>, TDataFetcher>(registrationName,
                                                                      new ContainerControlledLifetimeManager(),
-                                                                     injectionConstructor);
+                                                                     injectionConstructor is null ? [] : [injectionConstructor]);
         }
 
         public static void RegisterSQSMessageProducer(this IUnityContainer container,
@@ -59,7 +59,7 @@ namespace SELDANOR.Framework.Service.Utils.DI
                                                       int leadTimeMilisecs,
                                                       IMessageRequestVisitor<SendMessageBatchRequestEntry> requestConfigurator)
         {
-           var sqsClientRegName = "sqsClientRegName";
+           var sqsClientRegName = $"sqsClientRegName_{regionName}";
 
             container.RegisterType<IAmazonSQS, AmazonSQSClient>(sqsClientRegName,
                         new InjectionConstructor(new AmazonSQSConfig { MaxConnectionsPerServer = 100, RegionEndpoint = RegionEndpoint.GetBySystemName(regionName) }));
@@ -95,7 +95,7 @@ namespace SELDANOR.Framework.Service.Utils.DI
                                                    IMessageResolver messageResolver,
                                                    string regionName)
         {
-            var sqsClientRegName = "sqsClientRegName";
+            var sqsClientRegName = $"sqsClientRegName_{regionName}";
 
             container.RegisterType<IAmazonSQS, AmazonSQSClient>(sqsClientRegName,
                                                                 new InjectionConstructor(new AmazonSQSConfig { MaxConnectionsPerServer = 100, RegionEndpoint = RegionEndpoint.GetBySystemName(regionName) }));
@@ -124,7 +124,7 @@ namespace SELDANOR.Framework.Service.Utils.DI
                                                    int visibilityTimeoutSeconds,
                                                    int waitTimeSeconds)
         {
-            var sqsClientRegName = "sqsClientRegName";
+            var sqsClientRegName = $"sqsClientRegName_{regionName}";
 
             container.RegisterType<IAmazonSQS, AmazonSQSClient>(sqsClientRegName,
                                                                 new InjectionConstructor(new AmazonSQSConfig { MaxConnectionsPerServer = 100, RegionEndpoint = RegionEndpoint.GetBySystemName(regionName) }));
@@ -138,7 +138,7 @@ namespace SELDANOR.Framework.Service.Utils.DI
         {
             container.RegisterType<IMessageLoop, MessageLoop>(registrationName,
                                                               new ContainerControlledLifetimeManager(),
-                                                              new InjectionConstructor(logger, new ResolvedParameter<IMessageListener<ReceiveMessageResponse>>(messageListenerRegName), new ResolvedParameter<IHealthCheckService>(healthCheckServiceRegName)));
+                                                              new InjectionConstructor(logger, new ResolvedParameter<IMessageListener<ReceiveMessageResponse>>(messageListenerRegName), new OptionalParameter<IHealthCheckService>(healthCheckServiceRegName)));
         }
 
         public static void RegisterCognitoProvider(this IUnityContainer container, string registrationName, string regionName)

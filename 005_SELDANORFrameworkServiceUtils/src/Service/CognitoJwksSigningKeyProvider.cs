@@ -79,15 +79,15 @@ namespace SELDANOR.Framework.Service.Utils.Service
         }
 
         /// <summary>
-        /// Synchronous and never fetches; throws until GetSigningKeysAsync has filled the cache for
-        /// this issuer.
+        /// Synchronous and never fetches; returns null until GetSigningKeysAsync has filled the cache
+        /// for this issuer.
         /// </summary>
         public IReadOnlyCollection<SecurityKey> GetCachedKeys(string issuer)
         {
             if (_cache.TryGetValue(CurrentKey(issuer), out IReadOnlyCollection<SecurityKey> keys))
                 return keys;
 
-            throw new SecurityTokenInvalidSigningKeyException("No cached JWKS keys available for issuer '" + issuer + "'.");
+            return null;
         }
 
         private static string CurrentKey(string issuer) => $"jwks::{issuer}::current";

@@ -65,9 +65,9 @@ namespace SELDANOR.Framework.Service.Utils.Utils
             {
                 // First throws if the load field name is not a member of TParent.
                 var loadFieldMember = parentTypeAccessor.GetMembers().Where(x => x.Name == loadField).First();
-                // An array-typed load field gets all matching children per parent; any other type
-                // gets exactly one child.
-                if (typeof(TDownCastChild[]).IsAssignableFrom(loadFieldMember.Type))
+                // A load field that can hold an array of the children gets all matching children per
+                // parent; any other type gets exactly one child.
+                if (loadFieldMember.Type.IsAssignableFrom(typeof(TDownCastChild[])))
                 {
                     // A parent with no matching children gets an empty array, because a lookup
                     // never throws on a missing key.
