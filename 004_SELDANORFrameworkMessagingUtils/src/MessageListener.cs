@@ -127,8 +127,10 @@ namespace SELDANOR.Framework.Messaging.Utils
 
             var cancellationToken = _listeningLoopCts.Token;
 
-            var processorTask = ProcessLoopAsync(workChannel.Reader, deleteChannel.Writer, cancellationToken);
-            var deleteTask = DeleteLoopAsync(deleteChannel.Reader, cancellationToken);
+            // Only the receive loop watches the listening token; the process and delete loops end
+            // when their channels are completed, so what was received is still run and deleted.
+            var processorTask = ProcessLoopAsync(workChannel.Reader, deleteChannel.Writer, CancellationToken.None);
+            var deleteTask = DeleteLoopAsync(deleteChannel.Reader, CancellationToken.None);
 
             // read from SQS and write into processing channel
             await ReceiveLoopAsync(workChannel.Writer, cancellationToken);
@@ -251,6 +253,8 @@ namespace SELDANOR.Framework.Messaging.Utils
             var buffer = new List<string>(_maxConsumerBatchSize);
             Task lingerTask = null;                
             CancellationTokenSource lingerCts = null;
+            // One wait that never completes stands in whenever no linger is pending.
+            var noLingerTask = Task.Delay(Timeout.Infinite, ct);
 
             try
             {
@@ -263,9 +267,8 @@ namespace SELDANOR.Framework.Messaging.Utils
 
                     // watiing for either new receipt handle or flush buffer after time
                     var readTask = reader.WaitToReadAsync(ct).AsTask();
-                    // With no pending linger this delay never completes, so only a new read can
-                    // win.
-                    var waitTask = lingerTask ?? Task.Delay(Timeout.Infinite, ct);
+                    // With no pending linger only a new read can win.
+                    var waitTask = lingerTask ?? noLingerTask;
 
                     var winner = await Task.WhenAny(readTask, waitTask);
 

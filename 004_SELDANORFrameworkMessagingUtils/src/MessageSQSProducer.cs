@@ -80,10 +80,10 @@ namespace SELDANOR.Framework.Messaging.Utils
 
         public override void Dispose()
         {
-            // The limiter is disposed before the base cache, so a flush started by the base
-            // dispose could find it already disposed.
-            _rateLimiter?.Dispose();
+            // The base dispose sends what the cache still holds through the limiter, so the
+            // limiter is disposed after it.
             base.Dispose();
+            _rateLimiter?.Dispose();
         }
 
         public void QueueMessage<T>(T dataObject, IDictionary<string, object> headers, params string[] groupKeys)

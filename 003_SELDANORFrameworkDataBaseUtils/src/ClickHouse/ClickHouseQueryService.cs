@@ -5,7 +5,7 @@ using SELDANOR.Framework.DataBase.Interface;
 namespace SELDANOR.Framework.DataBase.Utils.ClickHouse
 {
     /// <summary>
-    /// Queries one ClickHouse database over the given connection, at most maxConcurrentQueries at a time.
+    /// The query service of one ClickHouse database: its connection, name and concurrency cap.
     /// </summary>
     public class ClickHouseQueryService : ITimeStreamQueryBase
     {
