@@ -118,15 +118,16 @@ namespace SELDANOR.Framework.Common.Utils
                                 }
                                 catch (AggregateException ex)
                                 {
-                                    await _logger?.LogAsync(RSLogLevel.Error, $"LocalCache.Flush Error. Exception={ex}");
+                                    await (_logger?.LogAsync(RSLogLevel.Error, $"LocalCache.Flush Error. Exception={ex}") ?? Task.CompletedTask);
                                     await ClearAsync();
                                     return;
                                 }
                             }
 
                             // A faulted loop may not have reached its own ClearAsync, so the
-                            // fields are reset here for the next Cache.
-                            if (_setLoopTask.Status == TaskStatus.Faulted)
+                            // fields are reset here for the next Cache; a loop that ended cleanly
+                            // has already nulled _setLoopTask.
+                            if (_setLoopTask?.Status == TaskStatus.Faulted)
                                 await ClearAsync();
                         }
                     }
@@ -219,6 +220,13 @@ namespace SELDANOR.Framework.Common.Utils
                 {
                     break;
                 }
+                catch (Exception ex)
+                {
+                    // A failed store drops its batch and the worker goes on consuming, so Cache
+                    // never blocks on a collection nobody drains.
+                    _logger?.Log(RSLogLevel.Error, $"LocalCache.BulkLoad Error. Exception={ex}");
+                    entities.Clear();
+                }
 
             // Items still in the collection when cancellation hit are picked up here so they are
             // written rather than lost.
@@ -289,7 +297,7 @@ namespace SELDANOR.Framework.Common.Utils
                 }
                 catch (Exception ex)
                 {
-                    await _logger?.LogAsync(RSLogLevel.Error, $"LocalCache.Clear CTS Dispose Error. Exception={ex}");
+                    await (_logger?.LogAsync(RSLogLevel.Error, $"LocalCache.Clear CTS Dispose Error. Exception={ex}") ?? Task.CompletedTask);
                 }
 
                 try
@@ -298,7 +306,7 @@ namespace SELDANOR.Framework.Common.Utils
                 }
                 catch (Exception ex)
                 {
-                    await _logger?.LogAsync(RSLogLevel.Error, $"LocalCache.Clear Entities Error. Exception={ex}");
+                    await (_logger?.LogAsync(RSLogLevel.Error, $"LocalCache.Clear Entities Error. Exception={ex}") ?? Task.CompletedTask);
                 }
 
                 // If the loop faulted, observe it so it doesn’t linger
