@@ -71,19 +71,25 @@ public class ListenerServiceTests
             RedirectStandardOutput = true, UseShellExecute = false
         };
         using var host = Process.Start(info)!;
+        using var timeout = new CancellationTokenSource(TimeSpan.FromMinutes(1));
         var output = new List<string>();
-        string? line;
-        while ((line = await host.StandardOutput.ReadLineAsync()) != null && !line.StartsWith("listening"))
-            output.Add(line);
-        output.Add(line!);
-
-        for (var i = 0; i < 50 && !host.HasExited; i++)
+        try
         {
-            Syscall.kill(host.Id, Signum.SIGTERM);
-            host.WaitForExit(200);
+            string? line;
+            while ((line = await host.StandardOutput.ReadLineAsync(timeout.Token)) != null && !line.StartsWith("listening"))
+                output.Add(line);
+            output.Add(line!);
+            for (var i = 0; i < 50 && !host.HasExited; i++)
+            {
+                Syscall.kill(host.Id, Signum.SIGTERM);
+                host.WaitForExit(200);
+            }
         }
-        if (!host.HasExited)
-            host.Kill();
+        finally
+        {
+            if (!host.HasExited)
+                host.Kill();
+        }
         output.AddRange((await host.StandardOutput.ReadToEndAsync()).Split('\n', StringSplitOptions.RemoveEmptyEntries));
 
         Assert.Equal(0, host.ExitCode);
