@@ -52,7 +52,7 @@ public class MessageLoopTests(SqsFixture sqs)
         QueueMessage[] sent =
         [
             order, order, // the second is a redelivery: same body, so the same DeduplicationId
-            new() { DataObject = new Tick("X"), MessageType = typeof(Tick), GroupKeys = ["g2"] },
+            new() { DataObject = new Tick("X"), MessageType = typeof(Tick), GroupKeys = ["g1"] },
             new() { DataObject = new Slow(2), MessageType = typeof(Slow), GroupKeys = ["g1"] },
         ];
         await sqs.Client.SendMessageBatchAsync(url, sent.Select((m, i) => new SendMessageBatchRequestEntry($"e{i}", JsonConvert.SerializeObject(m))
@@ -74,15 +74,13 @@ public class MessageLoopTests(SqsFixture sqs)
         await slowStarted.Task.WaitAsync(TimeSpan.FromSeconds(20));
         using var http = new HttpClient();
         Assert.Equal("OK", await http.GetStringAsync(health));
-        for (var deadline = DateTime.UtcNow.AddSeconds(10); handled.Count < 2 && DateTime.UtcNow < deadline;)
-            await Task.Delay(50);
 
-        // stop while the last message is still being handled
+        // one FIFO group, so all before Slow were handled; stop while Slow is still being handled
         await loop.StopAsync();
         release.SetResult();
         await running.WaitAsync(TimeSpan.FromSeconds(20));
 
-        Assert.Equal(new object[] { new Order(1), new Tick("X") }, handled.OrderBy(m => m is Tick));
+        Assert.Equal(new object[] { new Order(1), new Tick("X") }, handled);
         var attributes = await sqs.Client.GetQueueAttributesAsync(url, ["All"]);
         Assert.Equal(0, attributes.ApproximateNumberOfMessages + attributes.ApproximateNumberOfMessagesNotVisible);
         await Assert.ThrowsAsync<HttpRequestException>(() => http.GetStringAsync(health));
