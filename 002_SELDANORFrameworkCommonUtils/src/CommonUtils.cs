@@ -53,7 +53,7 @@ public static class CommonUtils
 
     public static IEnumerable<T> Sort<T>(this IEnumerable<T> entities, Sort sort) where T : IDto
     {
-        if (sort == null)
+        if (sort?.PropertiesSort == null || sort.PropertiesSort.Length == 0)
         {
             return entities;
         }
@@ -193,14 +193,15 @@ public static class CommonUtils
         var calendar = cultureInfo.Calendar;
         var calendarWeekRule = cultureInfo.DateTimeFormat.CalendarWeekRule;
         var dayOfWeek = cultureInfo.DateTimeFormat.FirstDayOfWeek;
-        var lastDay = new DateTime(now.Year, 12, 31);
-        return calendar.GetWeekOfYear(lastDay, calendarWeekRule, dayOfWeek);
+        return calendar.GetWeekOfYear(now, calendarWeekRule, dayOfWeek);
     }
 
     public static DateTime FirstDayOfDateWeek(this DateTime now)
     {
-        var year = now.Year;
-        var woy = now.GetWeekOfYear();
+        // The first-Thursday arithmetic below needs the ISO 8601 week and its year, e.g. Sunday
+        // 2024-01-14 is in ISO week 2 and 2021-01-01 in week 53 of 2020.
+        var year = ISOWeek.GetYear(now);
+        var woy = ISOWeek.GetWeekOfYear(now);
         var firstDayOfYear = new DateTime(year, 1, 1);
         // This may be negative, which moves the date back into the previous year. Example: 1 Jan
         // on a Friday gives -1, so firstThursday is 31 Dec.
@@ -240,9 +241,9 @@ public static class CommonUtils
                 dateTimeResult = dateTime.AddHours(-(dateTime.Hour % numberOfUnits)).AddMinutes(-dateTime.Minute).AddSeconds(-dateTime.Second).AddMilliseconds(-dateTime.Millisecond);
                 break;
             case TimeResolution.Days:
-                // The remainder is taken on the day of the month. Example: day 17 with 5 goes back
-                // 2 days to day 15 at midnight.
-                dateTimeResult = dateTime.AddDays(-(dateTime.Day % numberOfUnits)).Date;
+                // The remainder is taken on the zero-based day of the month. Example: day 17 with 5
+                // goes back 1 day to day 16 at midnight (groups start on days 1, 6, 11, 16, ...).
+                dateTimeResult = dateTime.AddDays(-((dateTime.Day - 1) % numberOfUnits)).Date;
                 break;
             case TimeResolution.Weeks:
                 var fdodw = dateTime.FirstDayOfDateWeek();
@@ -251,10 +252,10 @@ public static class CommonUtils
                 dateTimeResult = fdodw.AddDays(-(int)fdodw.DayOfWeek % numberOfUnits);
                 break;
             case TimeResolution.Months:
-                dateTimeResult = dateTime.AddMonths(-dateTime.Month % numberOfUnits).Date;
+                dateTimeResult = dateTime.AddDays(1 - dateTime.Day).AddMonths(-((dateTime.Month - 1) % numberOfUnits)).Date;
                 break;
             case TimeResolution.Years:
-                dateTimeResult = dateTime.AddYears(-dateTime.Year % numberOfUnits).Date;
+                dateTimeResult = dateTime.AddDays(1 - dateTime.DayOfYear).AddYears(-dateTime.Year % numberOfUnits).Date;
                 break;
         }
 
@@ -350,7 +351,9 @@ public static class CommonUtils
         // double-quoted identifier, with any embedded quotes doubled.
         if (filter.Fields is null)
         {
-            var @operator = filter.Operator.ToMathOperatorString();
+            var @operator = filter.Value is null && filter.Operator is BooleanOperator.Equal or BooleanOperator.NotEqual
+                ? (filter.Operator == BooleanOperator.Equal ? " IS " : " IS NOT ")
+                : filter.Operator.ToMathOperatorString();
             var value = FormatSqlValue(entityType, filter.Value);
             return $"\"{filter.Property?.Replace("\"", "\"\"")}\"{@operator}{value}";
         }
@@ -397,8 +400,10 @@ public static class CommonUtils
         return value switch
         {
             string stringValue => QuoteSqlLiteral(stringValue),
-            bool or byte or sbyte or short or ushort or int or uint or long or ulong or float or double or decimal => value.ToString(),
-            _ => QuoteSqlLiteral(value.ToString() ?? string.Empty)
+            bool or byte or sbyte or short or ushort or int or uint or long or ulong or float or double or decimal => Convert.ToString(value, CultureInfo.InvariantCulture),
+            // Dates are written as SqlVisitor writes them: UTC, invariant culture.
+            DateTime dateTime => QuoteSqlLiteral(dateTime.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture)),
+            _ => QuoteSqlLiteral(Convert.ToString(value, CultureInfo.InvariantCulture) ?? string.Empty)
         };
     }
 

@@ -29,7 +29,10 @@ public sealed class SqlVisitor : ExpressionVisitor
         // precedence rules, e.g. (a = 1) AND ((b > 2) OR (c < 3)).
         _sql.Append('(');
         Visit(node.Left);
-        _sql.Append(GetSqlOperator(node.NodeType));
+        // A comparison with null is written IS NULL / IS NOT NULL, since = NULL is never true.
+        _sql.Append(node.Right is ConstantExpression { Value: null } && node.NodeType is ExpressionType.Equal or ExpressionType.NotEqual
+            ? (node.NodeType == ExpressionType.Equal ? " IS " : " IS NOT ")
+            : GetSqlOperator(node.NodeType));
         Visit(node.Right);
         _sql.Append(')');
         return node;
@@ -120,6 +123,12 @@ public sealed class SqlVisitor : ExpressionVisitor
                 // zone and culture settings never change the text.
                 _sql.Append('\'').Append(dt.ToUniversalTime()
                     .ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture)).Append('\'');
+                break;
+            case DateTimeOffset dto:
+                WriteConstant(dto.UtcDateTime);
+                break;
+            case Guid or TimeSpan or char:
+                WriteConstant(Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture));
                 break;
             case Enum e:
                 // Enums are written as their quoted names, not their numeric values.

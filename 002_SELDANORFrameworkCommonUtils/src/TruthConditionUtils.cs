@@ -89,9 +89,8 @@ namespace SELDANOR.Framework.Common.Utils;
         }
         private static DataTable ToTruthTable(this Filter filter)
         {
-            // Leaves are deduplicated by property and value only, so two leaves that differ only
-            // in operator share one column and the second one's key is missing later.
-            var _params = filter.ToTruthTableParams().DistinctBy(x => $"{x.Property}.{x.Value}").ToArray();
+            // Leaves are deduplicated by property, operator and value, the key GetRowTruth looks up.
+            var _params = filter.ToTruthTableParams().DistinctBy(x => $"{x.Property}.{x.Operator}.{x.Value}").ToArray();
             var conditionCount = _params.Count();
             // One row per combination, 2^n rows; for example 3 leaves give 8 rows, so the table
             // grows quickly with leaf count.

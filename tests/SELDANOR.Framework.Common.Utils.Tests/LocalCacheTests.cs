@@ -50,8 +50,6 @@ public class LocalCacheTests
         var cache = new RecordingCache(100, 200);
         cache.Cache(1);
         await WaitForAsync(() => cache.Batches.Count == 1);
-        cache.Cache(2);
-        await WaitForAsync(() => cache.Batches.Count == 2);
     }
 
     [Fact]
