@@ -1,5 +1,6 @@
 using SELDANOR.Framework.Common.Types.Interfaces;
 using OmniSharp.Extensions.LanguageServer.Protocol.Models;
+using Range = OmniSharp.Extensions.LanguageServer.Protocol.Models.Range;
 
 namespace SELDANOR.WhaleRider.Lang.Core;
 

@@ -174,7 +174,7 @@ namespace SELDANOR.WhaleRider.Lang.Core
 
                     if (!string.Equals(
                             domainValue,
-                            nameof(SELDANOR.WhaleRider.Types.Definitions.DataDomain.MATHMETICAL_DERIVED),
+                            nameof(SELDANOR.WhaleRider.Types.Definitions.DataDomain.DERIVED),
                             StringComparison.OrdinalIgnoreCase))
                         continue;
 

@@ -1,6 +1,5 @@
 using OmniSharp.Extensions.LanguageServer.Protocol.Models;
 using SELDANOR.Framework.Common.Types.Interfaces;
-using SELDANOR.WhaleRider.Lang.Core.Contracts;
 
 namespace SELDANOR.WhaleRider.Lang.Core
 {    
@@ -161,7 +160,7 @@ namespace SELDANOR.WhaleRider.Lang.Core
                                 code: ValidationCode.DUPLICATE_NAME,
                                 codeParams: [rawName],
                                 issuePath: issuePath,
-                                yamlNode: nameBinding.YamlNode,
+                                node: nameBinding.YamlNode,
                                 range: range,
                                 squiggle: true);
                 }

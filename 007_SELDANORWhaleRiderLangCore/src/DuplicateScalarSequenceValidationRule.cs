@@ -1,6 +1,5 @@
 using OmniSharp.Extensions.LanguageServer.Protocol.Models;
 using SELDANOR.Framework.Common.Types.Interfaces;
-using SELDANOR.WhaleRider.Lang.Core.Contracts;
 using SELDANOR.WhaleRider.Types;
 using SELDANOR.WhaleRider.Types.Schema;
 
@@ -116,7 +115,7 @@ namespace SELDANOR.WhaleRider.Lang.Core
                                 code: ValidationCode.DUPLICATE_VALUE,
                                 codeParams: [rawValue ?? string.Empty],
                                 issuePath: issuePath,
-                                yamlNode: yamlNode,
+                                node: yamlNode,
                                 range: range,
                                 squiggle: true);
             }

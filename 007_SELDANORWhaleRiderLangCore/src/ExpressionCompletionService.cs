@@ -88,7 +88,7 @@ namespace SELDANOR.WhaleRider.Lang.Core
                     request.CursorIndex <= t.EndIndex);
 
             // Identify if we are typing an identifier
-            if (tokenAtCursor != null && tokenAtCursor.Kind == ExpressionToken.TokenKind.IDENTIFIER)
+            if (tokenAtCursor != null && tokenAtCursor.Kind == ExpressionTokenKind.IDENTIFIER)
             {
                 // The prefix runs only up to the cursor. Example: token "EMA_FAST" at 4 with the
                 // cursor at 7 gives prefix "EMA".

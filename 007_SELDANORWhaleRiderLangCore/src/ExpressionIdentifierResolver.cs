@@ -143,7 +143,7 @@ namespace SELDANOR.WhaleRider.Lang.Core
                 return Array.Empty<ExpressionIdentifier>();
             }
 
-            if (domain != Types.Definitions.DataDomain.INDICATOR)
+            if (domain != Types.Definitions.DataDomain.DERIVED)
             {
                 // Only numeric fields are offered here; FILTER gets the full list, including enum
                 // and string fields.

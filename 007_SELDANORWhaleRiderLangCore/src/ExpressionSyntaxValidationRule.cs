@@ -1,6 +1,5 @@
 using OmniSharp.Extensions.LanguageServer.Protocol.Models;
 using SELDANOR.Framework.Common.Types.Interfaces;
-using SELDANOR.WhaleRider.Lang.Core.Contracts;
 using SELDANOR.WhaleRider.Lang.Core.Expression;
 using SELDANOR.WhaleRider.Types.Schema;
 using Range = OmniSharp.Extensions.LanguageServer.Protocol.Models.Range;
@@ -133,7 +132,7 @@ namespace SELDANOR.WhaleRider.Lang.Core
                             code: ValidationCode.INVALID_EXPRESSION_SYNTAX,
                             codeParams: [errorText],
                             issuePath: issuePath,
-                            yamlNode: currentYamlNode,
+                            node: currentYamlNode,
                             range: translatedRange,
                             squiggle: true);
         }

@@ -2,7 +2,6 @@ namespace SELDANOR.WhaleRider.Lang.Core
 {
     using OmniSharp.Extensions.LanguageServer.Protocol.Models;
     using SELDANOR.Framework.Common.Types.Interfaces;
-    using SELDANOR.WhaleRider.Lang.Core.Contracts;
     using SELDANOR.WhaleRider.Lang.Core.Expression;
     using SELDANOR.WhaleRider.Types;
     using SELDANOR.WhaleRider.Types.Schema;
@@ -116,7 +115,7 @@ namespace SELDANOR.WhaleRider.Lang.Core
                             code: ValidationCode.INVALID_EXPRESSION_TYPE,
                             codeParams: [ expectedKind.ToString(), actualKind.ToString() ],
                             issuePath: issuePath,
-                            yamlNode: currentYamlNode,
+                            node: currentYamlNode,
                             range: range,
                             squiggle: true);
         }

@@ -1,7 +1,6 @@
 using Antlr4.Runtime;
 using OmniSharp.Extensions.LanguageServer.Protocol.Models;
 using SELDANOR.Framework.Common.Types.Interfaces;
-using SELDANOR.WhaleRider.Lang.Core.Contracts;
 using SELDANOR.WhaleRider.Lang.Core.Expression;
 using SELDANOR.WhaleRider.Types;
 using SELDANOR.WhaleRider.Types.Schema;
@@ -91,7 +90,7 @@ namespace SELDANOR.WhaleRider.Lang.Core
                         code: ValidationCode.INVALID_REFERENCE,
                         codeParams: ["Unknown identifier '" + identifierName + "'"],
                         issuePath: IssuePathBuilder.Build(currentBinding),
-                        yamlNode: currentYamlNode,
+                        node: currentYamlNode,
                         range: YamlNodeSemantics
                                 .GetValueRange(currentYamlNode),
                         squiggle : true);
@@ -310,7 +309,7 @@ namespace SELDANOR.WhaleRider.Lang.Core
                         code: ValidationCode.INVALID_REFERENCE,
                         codeParams: [message],
                         issuePath: issuePath,
-                        yamlNode: currentYamlNode,
+                        node: currentYamlNode,
                         range: expressionRange,
                         squiggle: true);
         }

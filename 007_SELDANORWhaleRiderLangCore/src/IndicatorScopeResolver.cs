@@ -58,11 +58,11 @@ public sealed class IndicatorScopeResolver : IIndicatorScopeResolver
         {
             scopeOk = contains_core && contains_derived;
         }
-        else if (domain == DataDomain.DerivedData)
+        else if (domain == DataDomain.DERIVED)
         {
             scopeOk = contains_derived;
         }
-        else if (domain == DataDomain.Position)
+        else if (domain == DataDomain.POSITION)
         {
             scopeOk = contains_position;
         }

@@ -12,7 +12,7 @@ public static class LangCoreServices
     /// Every registration below goes into this one shared container, so a later registration of the
     /// same interface and name replaces the earlier mapping for any resolve that comes after it.
     /// </summary>
-    private static readonly IUnityContainer _container = Utils.LazyContainer.Container;
+    private static readonly IUnityContainer _container = SELDANOR.Framework.Service.Utils.Utils.LazyContainer.Container;
     private static readonly Lazy<DocumentStore> _documentStore = new( () => {
         return new DocumentStore();
     }, true);

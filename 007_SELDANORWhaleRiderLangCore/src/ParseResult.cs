@@ -1,4 +1,3 @@
-using SELDANOR.Framework.Common.Types.Enums;
 
 namespace SELDANOR.WhaleRider.Lang.Core;
 

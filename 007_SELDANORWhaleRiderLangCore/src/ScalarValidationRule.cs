@@ -1,6 +1,5 @@
 using OmniSharp.Extensions.LanguageServer.Protocol.Models;
 using SELDANOR.Framework.Common.Types.Interfaces;
-using SELDANOR.WhaleRider.Lang.Core.Contracts;
 using SELDANOR.WhaleRider.Types;
 using SELDANOR.WhaleRider.Types.Schema;
 using SELDANOR.WhaleRider.Types.Utils;
@@ -135,7 +134,7 @@ namespace SELDANOR.WhaleRider.Lang.Core
 
                 case SchemaValueKind.DURATION:
                     TimeSpan parsedDuration = default;
-                    if (!TypeUtilities.TryParseDuration( normalizedValue, ref parsedDuration))
+                    if (!TypeUtilities.TryParseDuration( normalizedValue, out parsedDuration))
                     {
                         return Invalid(currentBinding!);
                     }
@@ -144,7 +143,7 @@ namespace SELDANOR.WhaleRider.Lang.Core
                 case SchemaValueKind.TIME:
                     DateTimeOffset parsedTime = default;
 
-                    if (!TypeUtilities.TryParseTime( normalizedValue, ref parsedTime))
+                    if (!TypeUtilities.TryParseTime( normalizedValue, out parsedTime))
                     {
                         return Invalid(currentBinding!);
                     }
@@ -194,7 +193,7 @@ namespace SELDANOR.WhaleRider.Lang.Core
                         code: code,
                         codeParams: [ nodeValue ],
                         issuePath: issuePath,
-                        yamlNode: yamlNode,
+                        node: yamlNode,
                         range: range,
                         squiggle: true);
         }

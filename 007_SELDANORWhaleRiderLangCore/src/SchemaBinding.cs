@@ -1,4 +1,3 @@
-using SELDANOR.WhaleRider.Contracts.Interfaces;
 
 using System.Collections.Generic;
 

@@ -1,5 +1,3 @@
-using SELDANOR.WhaleRider.Contracts.Interfaces;
-using SELDANOR.WhaleRider.Types.Exceptions.Core;
 using SELDANOR.WhaleRider.Types.Schema;
 using SELDANOR.WhaleRider.Types.Utils;
 

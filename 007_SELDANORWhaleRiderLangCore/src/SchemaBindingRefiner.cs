@@ -159,7 +159,9 @@ namespace SELDANOR.WhaleRider.Lang.Core
         YamlNode = baseBinding.YamlNode,
         Parent = baseBinding.Parent,
         Children = baseBinding.Children,
-        SchemaNode = schema
+        SchemaNode = schema,
+        State = baseBinding.State,
+        ActiveVariant = baseBinding.ActiveVariant
       };
     }
 

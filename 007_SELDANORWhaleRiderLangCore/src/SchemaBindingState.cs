@@ -9,5 +9,7 @@ public enum SchemaBindingState
     RESOLVED,
     // YAML must be present
     UNRESOLVED,
-    INVALID
+    INVALID,
+    // Bound against one specific schema node (or chosen variant).
+    BoundSpecific = RESOLVED
 }

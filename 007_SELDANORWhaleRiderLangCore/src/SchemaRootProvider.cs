@@ -20,11 +20,11 @@ namespace SELDANOR.WhaleRider.Lang.Core
     private static readonly Dictionary<DocumentKind, string> _suffixMap =
       new()
       {
-        { DocumentKind.TradePlan, "trade-plan" },
-        { DocumentKind.RiskPolicy, "risk-policy" },
-        { DocumentKind.Strategy, "strategy" },
-        { DocumentKind.Simulation, "simulation" },
-        { DocumentKind.BrokerExecution, "broker-execution" }
+        { DocumentKind.TRADE_PLAN, "trade-plan" },
+        { DocumentKind.RISK_POLICY, "risk-policy" },
+        { DocumentKind.STRATEGY, "strategy" },
+        { DocumentKind.SIMULATION, "simulation" },
+        { DocumentKind.BROKER_EXECUTION, "broker-execution" }
       };
 
     private readonly IRSLogger _logger;
@@ -82,7 +82,7 @@ namespace SELDANOR.WhaleRider.Lang.Core
         return null;
 
       // Matching is case-insensitive on the file name only, so "My.Trade-Plan.YML" resolves to
-      // TradePlan.
+      // TRADE_PLAN.
       string file = Path
         .GetFileName(documentUri.Path)
         .ToLowerInvariant();

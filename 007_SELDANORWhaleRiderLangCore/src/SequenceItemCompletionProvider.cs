@@ -1,5 +1,6 @@
 using OmniSharp.Extensions.LanguageServer.Protocol.Models;
 using SELDANOR.Framework.Common.Types.Interfaces;
+using SELDANOR.WhaleRider.Types.Utils;
 using System.Diagnostics;
 
 namespace SELDANOR.WhaleRider.Lang.Core
@@ -31,20 +32,20 @@ namespace SELDANOR.WhaleRider.Lang.Core
 			_logger.Log(RSLogLevel.Trace, "SequenceItemCompletionProvider | Providing dash scaffold");
 
 			var itemSchema = context.Binding?.SchemaNode?.ItemSchema;
-			var insertText = $"{YamlGrammarConstants.DASH} $1";
+			var insertText = $"{YamlTokens.Dash} $1";
 
 			// A mapping item needs its keys on the next line, indented two spaces under the dash;
 			// scalar items keep the placeholder on the dash line.
 			if (itemSchema?.StructureKind == SELDANOR.WhaleRider.Types.Schema.SchemaStructureKind.MAPPING)
 			{
-				insertText = $"{YamlGrammarConstants.DASH}{YamlGrammarConstants.NEW_LINE}  $1";
+				insertText = $"{YamlTokens.Dash}{YamlTokens.NewLine}  $1";
 			}
 
 			return
 			[
 				new CompletionItem
 				{
-					Label = YamlGrammarConstants.DASH.ToString(),
+					Label = YamlTokens.Dash.ToString(),
 					Kind = CompletionItemKind.Snippet,
 					InsertText = insertText,
 					InsertTextFormat = InsertTextFormat.Snippet,

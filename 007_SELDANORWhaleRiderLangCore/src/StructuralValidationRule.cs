@@ -1,6 +1,5 @@
 using OmniSharp.Extensions.LanguageServer.Protocol.Models;
 using SELDANOR.Framework.Common.Types.Interfaces;
-using SELDANOR.WhaleRider.Lang.Core.Contracts;
 using SELDANOR.WhaleRider.Lang.Core.Expression;
 using SELDANOR.WhaleRider.Types;
 using SELDANOR.WhaleRider.Types.Schema;
@@ -225,7 +224,7 @@ namespace SELDANOR.WhaleRider.Lang.Core
                         code: code,
                         codeParams: codeParams,
                         issuePath: issuePath,
-                        yamlNode: currentYamlNode,
+                        node: currentYamlNode,
                         range: range,
                         squiggle: true);
         }        

@@ -1,4 +1,5 @@
 using OmniSharp.Extensions.LanguageServer.Protocol.Models;
+using Range = OmniSharp.Extensions.LanguageServer.Protocol.Models.Range;
 using SELDANOR.Framework.Common.Types.Interfaces;
 using System.Collections.Generic;
 

@@ -12,5 +12,13 @@ public enum ValidationPass
     SCHEMA = 1 << 1,
     VALUE = 1 << 2,
     SEMANTIC = 1 << 3,
-    COMPLETENESS = 1 << 4
+    COMPLETENESS = 1 << 4,
+
+    // The editor's names: opening asks for Full, an edit for all four groups, so both run every
+    // pass.
+    Syntax = STRUCTURAL,
+    Validators = SCHEMA | VALUE,
+    Dependency = SEMANTIC,
+    DynamicCatalog = COMPLETENESS,
+    Full = STRUCTURAL | SCHEMA | VALUE | SEMANTIC | COMPLETENESS
 }

@@ -7,5 +7,7 @@ public enum ValidationSeverity
 {
     INFO,
     WARNING,
-    ERROR
+    ERROR,
+    Warning = WARNING,
+    Error = ERROR
 }

@@ -10,5 +10,13 @@ public enum YamlNodeVariant
     DASH,
     VALUE,
     COMMENT,
-    EMPTY
+    EMPTY,
+
+    // Other names for the same shapes: a "key:" line (also a key still being typed) and a bare
+    // value line. NONE is no shape; the parser gives every line one.
+    MAPPING_KEY = KEY_COLON,
+    MappingKey = KEY_COLON,
+    KEY = KEY_COLON,
+    Scalar = VALUE,
+    NONE = -1
 }
