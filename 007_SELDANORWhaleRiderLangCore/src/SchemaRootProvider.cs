@@ -59,9 +59,9 @@ namespace SELDANOR.WhaleRider.Lang.Core
 
       if (kind == null)
       {
-        // A file whose name matches no known suffix cannot be served, so this throws rather than
-        // returning null.
-        throw new ArgumentException($"Document kind could not be resolved");
+        // A file whose name matches no known suffix has no schema root; callers then clear its
+        // diagnostics.
+        return null;
       }
 
       _logger.Log(RSLogLevel.Debug,

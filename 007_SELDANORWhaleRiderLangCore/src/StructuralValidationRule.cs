@@ -195,12 +195,6 @@ namespace SELDANOR.WhaleRider.Lang.Core
                 return false;
             }
 
-            // Inline scalar used correctly
-            if (YamlNodeSemantics.IsScalarLike(yamlNode))
-            {
-                return false;
-            }
-
             // A null child list yields null, and null > 0 is false.
             return yamlNode.Children?.Count > 0;
         }        
