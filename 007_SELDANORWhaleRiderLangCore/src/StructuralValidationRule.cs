@@ -1,6 +1,5 @@
 using OmniSharp.Extensions.LanguageServer.Protocol.Models;
 using SELDANOR.Framework.Common.Types.Interfaces;
-using SELDANOR.WhaleRider.Lang.Core.Contracts;
 using SELDANOR.WhaleRider.Lang.Core.Expression;
 using SELDANOR.WhaleRider.Types;
 using SELDANOR.WhaleRider.Types.Schema;
@@ -196,12 +195,6 @@ namespace SELDANOR.WhaleRider.Lang.Core
                 return false;
             }
 
-            // Inline scalar used correctly
-            if (YamlNodeSemantics.IsScalarLike(yamlNode))
-            {
-                return false;
-            }
-
             // A null child list yields null, and null > 0 is false.
             return yamlNode.Children?.Count > 0;
         }        
@@ -225,7 +218,7 @@ namespace SELDANOR.WhaleRider.Lang.Core
                         code: code,
                         codeParams: codeParams,
                         issuePath: issuePath,
-                        yamlNode: currentYamlNode,
+                        node: currentYamlNode,
                         range: range,
                         squiggle: true);
         }        
