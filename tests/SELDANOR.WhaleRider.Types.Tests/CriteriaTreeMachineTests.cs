@@ -49,14 +49,15 @@ public class CriteriaTreeMachineTests
         var stored = machine.ToBson();
 
         Assert.Equal((true, "entry,stop"), Step(8, "B"));
-        Assert.Equal((false, "root,stop"), Step(11, ""));
 
-        // Persisted mid-FOR without the nodes, then re-pointed at a freshly loaded tree; the FOR timing survives.
+        // Persisted mid-FOR without the nodes, then re-pointed at a freshly loaded tree; the FOR timing survives,
+        // and the TIMEOUT returns the route to its restored start node.
         machine = BsonSerializer.Deserialize<CriteriaTreeMachine>(stored);
         root = Root();
         machine.RestoreCurrentNodes(root);
         Assert.Equal((false, "entry,stop"), Step(7, "B"));
         Assert.Equal((true, "entry,stop"), Step(8, "B"));
-        Assert.Equal(new[] { "comply root", "comply stop", "reset stop", "comply root", "comply entry", "reset entry", "comply entry" }, events);
+        Assert.Equal((false, "root,stop"), Step(11, ""));
+        Assert.Equal(new[] { "comply root", "comply stop", "reset stop", "comply root", "comply entry", "comply entry", "reset entry" }, events);
     }
 }

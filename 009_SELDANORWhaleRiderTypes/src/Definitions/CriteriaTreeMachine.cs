@@ -15,8 +15,8 @@ public class CriteriaTreeMachine
     public List<RouteState> Routes { get; set; } = new List<RouteState>();
 
     /// <summary>
-    /// Re-points each route's current node state at the matching node of a freshly loaded tree. A
-    /// null root leaves the routes unchanged.
+    /// Re-points each route's start node and current node state at the matching nodes of a freshly
+    /// loaded tree. A null root leaves the routes unchanged.
     /// </summary>
     public void RestoreCurrentNodes(CriteriaNode root)
     {
@@ -27,6 +27,7 @@ public class CriteriaTreeMachine
 
         foreach (var route in Routes)
         {
+            route.RestoreRoot(root);
             route.Current.RestoreNode(root);
         }
     }

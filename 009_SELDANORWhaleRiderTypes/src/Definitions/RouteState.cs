@@ -1,3 +1,4 @@
+using MongoDB.Bson.Serialization.Attributes;
 using System;
 
 namespace SELDANOR.WhaleRider.Types.Definitions;
@@ -7,7 +8,9 @@ namespace SELDANOR.WhaleRider.Types.Definitions;
 /// </summary>
 public class RouteState
 {
-    public CriteriaNode Root { get; }
+    [BsonIgnore]
+    public CriteriaNode Root { get; private set; }
+    public string RootId { get; private set; }
     public CriteriaNodeState Current { get; private set; }
     public bool IsTerminal => Current.Node.IsTerminal;
 
@@ -18,6 +21,7 @@ public class RouteState
     public RouteState(CriteriaNode root, DateTime now)
     {
         Root = root;
+        RootId = root.Id;
         Current = new CriteriaNodeState(root, now);
     }
     /// <summary>
@@ -27,6 +31,15 @@ public class RouteState
     public void Advance(CriteriaNode next, DateTime now)
     {
         Current = new CriteriaNodeState(next, now);
+    }
+
+    /// <summary>
+    /// Reattaches the start node after loading from storage, as CriteriaNodeState.RestoreNode does.
+    /// </summary>
+    public void RestoreRoot(CriteriaNode root)
+    {
+        Root ??= root.FindNode(RootId)
+            ?? throw new InvalidOperationException($"Node '{RootId}' not found in criteria tree");
     }
 
     public void Reset(DateTime now)
