@@ -11,20 +11,21 @@ namespace SELDANOR.Framework.Common.Utils
 
         public override void Start(params string[] parameters)
         {
-            ScheduleNext(parameters);
+            ScheduleNext(DateTime.MinValue, parameters);
         }
 
         /// <summary>
         /// Each run is aligned to the next multiple of the interval on the UTC clock rather than to
-        /// when Start was called.
+        /// when Start was called. A timer that fires a little before its slot still counts from the
+        /// slot, so one slot never runs twice.
         /// </summary>
-        private void ScheduleNext(params string[] parameters)
+        private void ScheduleNext(DateTime slot, params string[] parameters)
         {
             if (_disposed == 1)
                 return;
 
             var now = DateTime.UtcNow;
-            var next = GetNextRoundedTime(now, _interval);
+            var next = GetNextRoundedTime(now > slot ? now : slot, _interval);
             // Clamped at zero so a slightly late computation fires at once instead of failing.
             var due = Math.Max(0, (next - now).TotalMilliseconds);
 
@@ -43,7 +44,7 @@ namespace SELDANOR.Framework.Common.Utils
 
                     // Recomputed from the clock each time, so a long callback skips missed slots
                     // instead of running them late.
-                    ScheduleNext(parameters);
+                    ScheduleNext(next, parameters);
                 },
                 null,
                 TimeSpan.FromMilliseconds(due),

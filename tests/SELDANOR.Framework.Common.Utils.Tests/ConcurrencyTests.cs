@@ -28,22 +28,6 @@ public class ConcurrencyTests
     }
 
     [Fact]
-    public async Task RoundedTimerFiresOnMultiplesOfTheInterval()
-    {
-        var interval = TimeSpan.FromSeconds(1);
-        var fired = new ConcurrentQueue<DateTime>();
-        using var timer = new RoundedIntervalTimerFactory().Create(interval, (_, _) => { fired.Enqueue(DateTime.UtcNow); return Task.CompletedTask; });
-        // Started mid-slot, so a timer counting from Start would fire about half an interval off the clock.
-        await Task.Delay(TimeSpan.FromTicks((interval.Ticks * 3 / 2 - DateTime.UtcNow.Ticks % interval.Ticks) % interval.Ticks));
-        timer.Start();
-        await Wait.ForAsync(() => fired.Count >= 2);
-
-        // Up to 100 ms early (timer versus wall clock) or 400 ms late counts as on the boundary.
-        var slack = TimeSpan.FromMilliseconds(100).Ticks;
-        Assert.All(fired, t => Assert.InRange((t.Ticks + slack) % interval.Ticks, 0, interval.Ticks / 2));
-    }
-
-    [Fact]
     public async Task SemaphoreLockerCapsConcurrentWorkers()
     {
         var locker = new SemaphoreLocker(2, 5);
@@ -83,5 +67,36 @@ public class ConcurrencyTests
     {
         int seen;
         while ((seen = target) < value && Interlocked.CompareExchange(ref target, value, seen) != seen) { }
+    }
+}
+
+/// <summary>
+/// Runs alone: the runtime serves long timers late while other tests keep short timers busy.
+/// </summary>
+[CollectionDefinition(nameof(RoundedTimerTests), DisableParallelization = true)]
+[Collection(nameof(RoundedTimerTests))]
+public class RoundedTimerTests
+{
+    [Fact]
+    public async Task RoundedTimerFiresOnMultiplesOfTheInterval()
+    {
+        var interval = TimeSpan.FromSeconds(1);
+        var fired = new ConcurrentQueue<DateTime>();
+        var thirdFire = new TaskCompletionSource();
+        using var timer = new RoundedIntervalTimerFactory().Create(interval, (_, _) =>
+        {
+            fired.Enqueue(DateTime.UtcNow);
+            if (fired.Count == 3) thirdFire.TrySetResult();
+            return Task.CompletedTask;
+        });
+        // Started mid-slot, so a timer counting from Start would fire about half an interval off the clock.
+        await Task.Delay(TimeSpan.FromTicks((interval.Ticks * 3 / 2 - DateTime.UtcNow.Ticks % interval.Ticks) % interval.Ticks));
+        timer.Start();
+        await thirdFire.Task.WaitAsync(TimeSpan.FromSeconds(5));
+
+        // Up to 100 ms early (timer versus wall clock) or 400 ms late counts as on the boundary, once a slot.
+        var slack = TimeSpan.FromMilliseconds(100).Ticks;
+        Assert.All(fired, t => Assert.InRange((t.Ticks + slack) % interval.Ticks, 0, interval.Ticks / 2));
+        Assert.Equal(fired.Count, fired.Select(t => (t.Ticks + slack) / interval.Ticks).Distinct().Count());
     }
 }
