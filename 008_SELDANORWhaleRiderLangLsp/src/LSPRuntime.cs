@@ -58,9 +58,9 @@ public sealed class LspRuntime : ILspRuntime
         }, cancellationToken);
         _logger.Log(RSLogLevel.Info, $"LSP SERVER CREATED");
 
-        // Waits for the client's shutdown and exit handshake or for the stream to close; returning
-        // earlier would end the session.
-        await server.WaitForExit;
+        // Waits for the client's shutdown and exit handshake or for the token to be cancelled;
+        // returning earlier would end the session.
+        await server.WaitForExit.WaitAsync(cancellationToken);
     }
 
 

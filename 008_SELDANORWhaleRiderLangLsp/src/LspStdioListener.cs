@@ -42,11 +42,12 @@ namespace SELDANOR.WhaleRider.Lang.Lsp
         }
 
         /// <summary>
-        /// Logs only; the stdio session ends when the editor closes the pipes or sends exit.
+        /// Cancels the session, as on SIGTERM/SIGINT; otherwise it ends when the editor sends exit.
         /// </summary>
         public async Task StopAsync()
         {
             _logger.Log(RSLogLevel.Info, $"Stopping WhaleRider LSP Stdio Listener...");
+            _cts.Cancel();
 
             _logger.Log(RSLogLevel.Info, $"WhaleRider LSP Stdio Listener stopped.");
         }

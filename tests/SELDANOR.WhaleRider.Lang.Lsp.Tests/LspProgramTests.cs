@@ -63,7 +63,7 @@ public class LspProgramTests
         Assert.Contains("INFO  Web listener service Stopped", log);
     }
 
-    // J2: each document is opened as a new trade plan and completed at the end of the given line.
+    // J2: each document is opened as a new trade plan and completed at the end of the given line; SIGTERM stops it.
     [Fact]
     public async Task CompletionOffersMissingKeysValuesAndExpressionTokens()
     {
@@ -89,9 +89,13 @@ public class LspProgramTests
             Assert.Equal(["(", "close_px"], await At(signal, "    IS: "));
             Assert.Contains(">", await At(signal.Replace("IS: \n", "IS: close_px \n"), "    IS: close_px "));
             Assert.Equal(["(", "up"], await At(plan.Replace("    IF: up", "    IF: "), "    IF: "));
-            await client.ShutdownAsync();
+
+            // SIGTERM ends a stdio session too.
+            Syscall.kill(program.Id, Signum.SIGTERM);
+            await program.WaitForExitAsync().WaitAsync(Timeout);
             return 0;
         });
+        Assert.Equal(0, program.ExitCode);
     }
 
     // J3: a server session per socket at the configured port and path, the health check answering, SIGTERM ending it.
