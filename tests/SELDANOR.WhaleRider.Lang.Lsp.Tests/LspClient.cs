@@ -43,11 +43,15 @@ public sealed class LspClient
         return response["result"];
     }
 
-    public Task InitializeAsync() => RequestAsync("initialize", new
+    public async Task InitializeAsync()
     {
-        processId = (int?)null, rootUri = (string?)null,
-        capabilities = new { textDocument = new { synchronization = new { }, completion = new { } } }
-    }).ContinueWith(t => NotifyAsync("initialized", new { })).Unwrap();
+        await RequestAsync("initialize", new
+        {
+            processId = (int?)null, rootUri = (string?)null,
+            capabilities = new { textDocument = new { synchronization = new { }, completion = new { } } }
+        });
+        await NotifyAsync("initialized", new { });
+    }
 
     /// <summary>didOpen (or a full didChange) and the diagnostics published for it.</summary>
     public async Task<JsonArray> PublishAsync(string uri, string text, int version = 1)

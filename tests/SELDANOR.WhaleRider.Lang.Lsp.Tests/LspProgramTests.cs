@@ -14,11 +14,12 @@ public class LspProgramTests
     private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(60);
     private const string RiskPolicy = "file:///work/a.risk-policy.yaml";
 
-    private static async Task<T> WithProgramAsync<T>(System.Diagnostics.Process program, Func<Task<T>> run)
+    /// <summary>Runs the exchange; a program still running after it (e.g. on a failed assert) is killed.</summary>
+    private static async Task WithProgramAsync(System.Diagnostics.Process program, Func<Task> run)
     {
         try
         {
-            return await run();
+            await run();
         }
         finally
         {
@@ -53,7 +54,6 @@ public class LspProgramTests
             await client.ShutdownAsync();
             await program.WaitForExitAsync().WaitAsync(Timeout);
             await client.Ended.WaitAsync(Timeout);
-            return 0;
         });
 
         Assert.Equal(0, program.ExitCode);
@@ -93,7 +93,6 @@ public class LspProgramTests
             // SIGTERM ends a stdio session too.
             Syscall.kill(program.Id, Signum.SIGTERM);
             await program.WaitForExitAsync().WaitAsync(Timeout);
-            return 0;
         });
         Assert.Equal(0, program.ExitCode);
     }
@@ -126,7 +125,6 @@ public class LspProgramTests
 
             Syscall.kill(program.Id, Signum.SIGTERM);
             await program.WaitForExitAsync().WaitAsync(Timeout);
-            return 0;
         });
         Assert.Equal(0, program.ExitCode);
     }
