@@ -1,6 +1,3 @@
-using System.Diagnostics;
-using System.Net;
-using System.Net.Sockets;
 using Amazon.SQS;
 using Amazon.SQS.Model;
 using Microsoft.Extensions.Configuration;
@@ -11,54 +8,29 @@ using SELDANOR.Framework.Messaging.Types;
 using SELDANOR.Framework.Service.Interface;
 using SELDANOR.Framework.Service.Utils.DI;
 using SELDANOR.Framework.Service.Utils.Service;
+using SELDANOR.Framework.Messaging.Utils.Tests;
 using Unity;
 
 namespace SELDANOR.Framework.Service.Utils.Tests;
 
 /// <summary>
-/// SQS for the tests: moto_server on 127.0.0.1 at a free port, reached by region-only clients through AWS_ENDPOINT_URL_SQS.
+/// Region-only clients, as the registration helpers build them, reach the tests' moto_server through
+/// AWS_ENDPOINT_URL_SQS.
 /// </summary>
-public sealed class Sqs : IDisposable
+public static class Sqs
 {
-    private readonly Process _moto;
-
     public static void UseDummyCredentials()
     {
         Environment.SetEnvironmentVariable("AWS_ACCESS_KEY_ID", "test");
         Environment.SetEnvironmentVariable("AWS_SECRET_ACCESS_KEY", "test");
     }
 
-    public Sqs()
+    public static SqsFixture Start()
     {
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        _moto = Process.Start(new ProcessStartInfo("python3", $"-m moto.server -H 127.0.0.1 -p {port}")
-        {
-            RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false
-        })!;
-        _moto.OutputDataReceived += (_, _) => { };
-        _moto.ErrorDataReceived += (_, _) => { };
-        _moto.BeginOutputReadLine();
-        _moto.BeginErrorReadLine();
-        for (var deadline = DateTime.UtcNow.AddSeconds(30); ; Thread.Sleep(100))
-        {
-            try { using var tcp = new TcpClient("127.0.0.1", port); break; }
-            catch (SocketException) when (DateTime.UtcNow < deadline && !_moto.HasExited) { }
-        }
+        var sqs = new SqsFixture();
         UseDummyCredentials();
-        Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL_SQS", $"http://127.0.0.1:{port}");
-        Client = new AmazonSQSClient(Amazon.RegionEndpoint.USEast1);
-    }
-
-    public AmazonSQSClient Client { get; }
-
-    public void Dispose()
-    {
-        Client.Dispose();
-        _moto.Kill(entireProcessTree: true);
-        _moto.WaitForExit();
+        Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL_SQS", sqs.Client.Config.ServiceURL);
+        return sqs;
     }
 }
 
@@ -96,7 +68,7 @@ public class MessageListenerServiceTests
     [Fact]
     public async Task HostsTheLoopThatRunsTheBusinessLogicUntilStopped()
     {
-        using var sqs = new Sqs();
+        using var sqs = Sqs.Start();
         var queueUrl = (await sqs.Client.CreateQueueAsync("quotes")).QueueUrl;
         Environment.SetEnvironmentVariable("Quotes__QueueUrl", queueUrl);
         var container = new UnityContainer();
