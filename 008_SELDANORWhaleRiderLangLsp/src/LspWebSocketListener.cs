@@ -65,15 +65,16 @@ namespace SELDANOR.WhaleRider.Lang.Lsp
             if(_healthCheckService!=null)
                 await _healthCheckService.StartAsync();
 
-            _logger.Log(RSLogLevel.Info, $"Starting WhaleRider LSP WebSocket Listener on ws://127.0.0.1:{_port}{_path}");
+            _logger.Log(RSLogLevel.Info, $"Starting WhaleRider LSP WebSocket Listener on ws://0.0.0.0:{_port}{_path}");
 
             _host = Host.CreateDefaultBuilder()
                 .ConfigureWebHostDefaults(web =>
                 {
                     web.UseKestrel(kestrel =>
                     {
-                        // Binds to the loopback address only, so sessions come from this machine.
-                        kestrel.Listen(System.Net.IPAddress.Loopback, _port);
+                        // Binds to all interfaces, so any host that can reach the port can open a
+                        // session.
+                        kestrel.ListenAnyIP(_port);
                     });
 
                     web.ConfigureServices(services =>
