@@ -218,7 +218,7 @@ public class Filter
             else
             {
                 // filter.Value can be either constant, captured variable or enum
-                if (be.Right is ConstantExpression constExpr)
+                if ((be.Right is UnaryExpression { Operand: ConstantExpression } convert ? convert.Operand : be.Right) is ConstantExpression constExpr)
                 {
                     filter.Value = constExpr.Value;
                 }

@@ -20,8 +20,9 @@ public static class CommonUtils
     };
 
     /// <summary>
-    /// The result is false as soon as any shared key holds equal values in both maps, and true only
-    /// if at least one key was shared and none of the shared values matched.
+    /// The result is false as soon as a row where the filter is false and a row where the compared
+    /// filter is true give every shared key the same value, and true only if at least one key was
+    /// shared and no such pair of rows was found.
     /// </summary>
     public static bool Contains(this Filter filter, Filter comparedFilter)
     {
@@ -33,17 +34,13 @@ public static class CommonUtils
         {
             foreach (var rowF in rowAndFalse)
             {
-                // The keys are dynamic so that the == below compares the runtime values instead of
-                // object references.
-                foreach (dynamic item in rowT.Keys)
+                var sharedKeys = rowT.Keys.Where(rowF.ContainsKey).ToList();
+                if (sharedKeys.Count > 0)
                 {
-                    if (rowF.ContainsKey(item))
+                    contains = true;
+                    if (sharedKeys.All(item => rowT[item] == rowF[item]))
                     {
-                        contains = true;
-                        if (rowT[item] == rowF[item])
-                        {
-                            return false;
-                        }
+                        return false;
                     }
                 }
             }
@@ -247,9 +244,9 @@ public static class CommonUtils
                 break;
             case TimeResolution.Weeks:
                 var fdodw = dateTime.FirstDayOfDateWeek();
-                // The remainder is taken on the DayOfWeek number of the week's first day, where
-                // Sunday is 0.
-                dateTimeResult = fdodw.AddDays(-(int)fdodw.DayOfWeek % numberOfUnits);
+                // The remainder is taken on the zero-based ISO week of the year, so each date goes
+                // to the Monday that starts its group of weeks.
+                dateTimeResult = fdodw.AddDays(-7 * ((ISOWeek.GetWeekOfYear(dateTime) - 1) % numberOfUnits));
                 break;
             case TimeResolution.Months:
                 dateTimeResult = dateTime.AddDays(1 - dateTime.Day).AddMonths(-((dateTime.Month - 1) % numberOfUnits)).Date;

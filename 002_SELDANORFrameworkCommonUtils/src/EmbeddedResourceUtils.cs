@@ -20,16 +20,12 @@ public static class EmbeddedResourceUtils
             using var stream = assembly.GetManifestResourceStream(rn)
                 ?? throw new Exception($"Embedded resource not found: {rn}. Available: {string.Join(", ", assembly.GetManifestResourceNames())}");
 
-            // Every resource goes into one shared temp folder, so two resources whose last two
-            // name segments match overwrite each other.
+            // Every resource goes into one shared temp folder under its full name, e.g.
+            // "App.Scripts.init.sql", so two resources never share a file.
             var tempDir = Path.Combine(Path.GetTempPath(), "whalerider");
             Directory.CreateDirectory(tempDir);
 
-            var parts = rn.Split('.');
-            // Keeps only the last two dot-separated segments, e.g. "App.Scripts.init.sql" becomes
-            // "init.sql".
-            var tempFileName = parts.Length >= 2 ? $"{parts[^2]}.{parts[^1]}" : rn;
-            var tempFile = Path.Combine(tempDir, tempFileName);
+            var tempFile = Path.Combine(tempDir, rn);
 
             // Always write to disk (overwrite = fresh source every start)
             try { if (File.Exists(tempFile)) File.Delete(tempFile); } catch (IOException) { }

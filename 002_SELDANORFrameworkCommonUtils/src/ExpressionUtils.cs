@@ -15,7 +15,7 @@ public static class ExpressionUtils
     private static readonly ConcurrentDictionary<string, object> _compiledExpressionCache = [];
 
     // keyed by (Type + Expression)
-    private static readonly ConcurrentDictionary<(Type Type, string Expression), Delegate> _objectExpressionCache = [];
+    private static readonly ConcurrentDictionary<(Type Type, string Expression, string Args), Delegate> _objectExpressionCache = [];
 
     public static CompiledExpression<bool, bool> CompileBoolean(
         (string Expression, object[] Args) normalizedExpression,
@@ -131,12 +131,11 @@ public static class ExpressionUtils
             var type = obj.GetType();
 
             // The key is the runtime type, not T, so one cached delegate serves every object of
-            // the same concrete type.
-            var compiled = (Func<object, object>)_objectExpressionCache.GetOrAdd((type, normalizedExpression.Expression), key =>
+            // the same concrete type; the Args, with their types, are compiled in and so are part of the key.
+            var args = JsonConvert.SerializeObject(normalizedExpression.Args?.Select(arg => new[] { arg?.GetType().FullName, arg }));
+            var compiled = (Func<object, object>)_objectExpressionCache.GetOrAdd((type, normalizedExpression.Expression, args), key =>
             {
                 var param = Expression.Parameter(type, "x");
-                // The Args of the first call are compiled into the delegate; later calls with the
-                // same type and text reuse them even if their Args differ.
                 var lambda = DynamicExpressionParser.ParseLambda(ExpressionConfig.GetConfig(), new[] { param }, typeof(object), key.Expression, normalizedExpression.Args);
                 var compiled = lambda.Compile();
                 return (Func<object, object>)(input => compiled.DynamicInvoke(input)!);

@@ -70,15 +70,15 @@ namespace SELDANOR.Framework.Common.Utils
                 if (_setEntities == null)
                 {
                     _setEntities = InitCommitLoop();
+                    // The stopwatch counts from the first item held; the lead-time check compares
+                    // it to _leadTimeMilisecs.
+                    _stopWatch.Restart();
                     _leadTimeTimer?.Start();
                 }
 
                 // The collection is bounded by _batchSize, so Add blocks while the worker has not
                 // drained it, and this blocks inside the lock.
                 _setEntities.Add(entity);
-                // The stopwatch measures quiet time since the last Cache; the lead-time check
-                // compares it to _leadTimeMilisecs.
-                _stopWatch.Restart();
             });
         }
 
@@ -322,8 +322,8 @@ namespace SELDANOR.Framework.Common.Utils
             object sender,
             EventArgs e)
         {
-            // Only flushes after a quiet period; a steady stream of Cache calls keeps restarting
-            // the stopwatch.
+            // Flushes once the first item held has waited the lead time, even while Cache calls
+            // go on.
             if (_stopWatch.ElapsedMilliseconds >= _leadTimeMilisecs) await FlushAsync();
         }
 

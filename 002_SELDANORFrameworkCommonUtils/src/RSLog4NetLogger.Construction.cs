@@ -35,6 +35,7 @@ namespace SELDANOR.Framework.Common.Utils
                 [RSLogLevel.Info] = _log.Info,
                 [RSLogLevel.Warn] = _log.Warn,
                 [RSLogLevel.Error] = _log.Error,
+                [RSLogLevel.Critical] = _log.Fatal,
             };
             _flushTimeoutInMilisecs = leadTimeMilisecs;
         }

@@ -68,6 +68,7 @@ namespace SELDANOR.Framework.Common.Utils
                 RSLogLevel.Info => _log.IsInfoEnabled,
                 RSLogLevel.Warn => _log.IsWarnEnabled,
                 RSLogLevel.Error => _log.IsErrorEnabled,
+                RSLogLevel.Critical => _log.IsFatalEnabled,
                 _ => false,
             };
         }

@@ -11,6 +11,7 @@ public class FilterTests
         [UniqueKey(1)] public string Ticker { get; set; }
         [UniqueKey(2)] public int Qty { get; set; }
         public string Note { get; set; }
+        public int? Rank { get; set; }
     }
 
     [Fact]
@@ -25,6 +26,13 @@ public class FilterTests
         Assert.Equal(("Ticker", BooleanOperator.Equal, (object)"AAPL"), (and.Fields[0].Property, and.Fields[0].Operator, and.Fields[0].Value));
         Assert.Equal(("Qty", BooleanOperator.GreaterThan, (object)5), (and.Fields[1].Property, and.Fields[1].Operator, and.Fields[1].Value));
         Assert.Equal(BooleanOperator.NotEqual, filter.Fields[1].Operator);
+    }
+
+    [Fact]
+    public void BuildFromLambdaReadsAConstantComparedWithANullableProperty()
+    {
+        var filter = Filter.Build<Order>(x => x.Rank == 3);
+        Assert.Equal(("Rank", BooleanOperator.Equal, (object)3), (filter.Property, filter.Operator, filter.Value));
     }
 
     [Fact]

@@ -34,6 +34,22 @@ public class CommonUtilsTests
     }
 
     [Fact]
+    public void CalculateUsesTheArgsOfEachCall()
+    {
+        var order = new FilterSqlTests.Order { Qty = 20 };
+        Assert.Equal(true, order.Calculate(("Qty > @0", [15])));
+        Assert.Equal(false, order.Calculate(("Qty > @0", [25])));
+    }
+
+    [Fact]
+    public void WeeksAreGroupedFromIsoWeekOne()
+    {
+        DateTime[] dates = [new(2024, 5, 8), new(2024, 5, 17), new(2024, 5, 22), new(2024, 5, 29)];
+        Assert.Equal([new(2024, 5, 6), new(2024, 5, 6), new(2024, 5, 20), new(2024, 5, 20)],
+            dates.Select(d => d.ReduceByTimeResolution(TimeResolution.Weeks, 2)));
+    }
+
+    [Fact]
     public void DatesReduceToTheStartOfTheirUnit()
     {
         var d = new DateTime(2024, 5, 17, 10, 47, 30, 250);
@@ -89,7 +105,7 @@ public class CommonUtilsTests
     }
 
     [Fact]
-    public void EmbeddedResourceIsExtractedFromTheEntryAssembly()
+    public void EmbeddedResourcesAreExtractedFromTheEntryAssemblyEachToItsOwnFile()
     {
         // Under dotnet test the entry assembly is the test host, so this assembly stands in for the program.
         var entry = Assembly.GetEntryAssembly();
@@ -97,8 +113,9 @@ public class CommonUtilsTests
         try
         {
             var path = EmbeddedResourceUtils.GetOrExtractEmbeddedResourceFile("SELDANOR.Framework.Common.Utils.Tests.TestData.query.sql");
-            Assert.Equal(Path.Combine(Path.GetTempPath(), "whalerider", "query.sql"), path);
-            Assert.Equal("SELECT 1;\n", File.ReadAllText(path));
+            Assert.Equal(Path.Combine(Path.GetTempPath(), "whalerider", "SELDANOR.Framework.Common.Utils.Tests.TestData.query.sql"), path);
+            var other = EmbeddedResourceUtils.GetOrExtractEmbeddedResourceFile("SELDANOR.Framework.Common.Utils.Tests.TestData.Migrations.query.sql");
+            Assert.Equal(("SELECT 1;\n", "SELECT 2;\n"), (File.ReadAllText(path), File.ReadAllText(other)));
         }
         finally
         {

@@ -86,4 +86,15 @@ public class FilterSqlTests
         Assert.True(either.Contains(qty));
         Assert.False(qty.Contains(either));
     }
+
+    [Fact]
+    public void FiltersContainThemselvesAndTheirSubsets()
+    {
+        var all = Filter.Build<Order>(x => x.Qty > 5 && x.Ticker == "A" && x.Note == "n");
+        var any = Filter.Build<Order>(x => x.Qty > 5 || x.Ticker == "A");
+        Assert.True(all.Contains(all));
+        Assert.True(any.Contains(any));
+        Assert.True(new Filter("Ticker", new object[] { "ACME", "BETA", "MSFT" }).Contains(new Filter("Ticker", new object[] { "ACME", "BETA" })));
+        Assert.False(new Filter("Ticker", new object[] { "ACME", "BETA" }).Contains(new Filter("Ticker", new object[] { "ACME", "BETA", "MSFT" })));
+    }
 }

@@ -53,6 +53,15 @@ public class LocalCacheTests
     }
 
     [Fact]
+    public async Task LeadTimeFlushesAStreamCountingFromItsFirstItem()
+    {
+        var cache = new RecordingCache(100, 500);
+        for (var i = 0; i < 8; i++, await Task.Delay(200))
+            cache.Cache(i);
+        Assert.NotEmpty(cache.Batches);
+    }
+
+    [Fact]
     public async Task FailedStoreDropsItsBatchAndCachingGoesOn()
     {
         var cache = new RecordingCache(2, 60_000, batch => batch.Contains(0) || batch.Contains(9));

@@ -17,11 +17,12 @@ public class ServiceTests
         logger.Log(RSLogLevel.Info, "one");
         logger.Log(RSLogLevel.Warning, "two");
         await logger.LogAsync(RSLogLevel.ERROR, "three", flush: true);
-        Assert.Equal(["INFO one", "WARN two", "ERROR three"], File.ReadAllLines(logFile));
+        logger.Log(RSLogLevel.Critical, "four", flush: true);
+        Assert.Equal(["INFO one", "WARN two", "ERROR three", "FATAL four"], File.ReadAllLines(logFile));
 
         // Without flush the lead time writes it.
-        logger.Log(RSLogLevel.Info, "four");
-        await Wait.ForAsync(() => File.ReadAllLines(logFile).Length == 4);
+        logger.Log(RSLogLevel.Info, "five");
+        await Wait.ForAsync(() => File.ReadAllLines(logFile).Length == 5);
         logger.Dispose();
     }
 
