@@ -89,6 +89,11 @@ namespace SELDANOR.WhaleRider.Lang.Core
 
             raw = raw.Trim();
 
+            // Quotes come off as in ScalarValidationRule, so a quoted value builds as the same value
+            // unquoted; expression and identifier text is kept as written.
+            if (binding.SchemaNode.ValueKind is not (SchemaValueKind.EXPRESSION or SchemaValueKind.IDENTIFIER))
+                raw = raw.Trim('"').Trim('\'');
+
             var valueType = TypeUnwrap.Effective(targetType);
 
             // ENUM

@@ -28,7 +28,7 @@ public class IndicatorConfig : IIndicatorConfig
     [JsonIgnore]
     public Interval EffectiveInterval => Interval ?? SELDANOR.WhaleRider.Types.Definitions.Interval.FIFTEEN_MINUTES;
 
-    [SchemaField("FILTER", Kind = SchemaStructureKind.SCALAR, IsRequired = false, IsNullableRequired = true)]
+    [SchemaField("FILTER", SchemaStructureKind.SCALAR, isRequired: false, isExpression: true, IsNullableRequired = true)]
     [Description("Optional filter, e.g. limit by index, sector, or any qualifier")]
     [SchemaScope("CORE", "POSITION")]
     public string Filter { get; set; }
@@ -49,7 +49,7 @@ public class IndicatorConfig : IIndicatorConfig
     [SchemaScope("CORE", "DERIVED", "POSITION")]
     public DataDomain Domain { get; set; }
 
-    [SchemaField("MEASUREMENT", ID = 3, Kind = SchemaStructureKind.SCALAR, IsRequired = false, IsNullableRequired = true)]
+    [SchemaField("MEASUREMENT", SchemaStructureKind.SCALAR, isRequired: false, isExpression: true, ID = 3, IsNullableRequired = true)]
     [Description("Optional expression for calculating raw value (e.g. Close - Open)")]
     [SchemaScope("CORE", "DERIVED", "POSITION")]
     public string Measurement { get; set; }

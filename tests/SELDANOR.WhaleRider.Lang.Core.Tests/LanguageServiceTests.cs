@@ -96,6 +96,19 @@ public class LanguageServiceTests
     public void ABadDocumentFailsWithItsCodeAndRange(string find, string replace, ValidationCode code, string range) =>
         AssertSingleError(Sample(find, replace), code, range);
 
+    public static TheoryData<DocumentKind, string> QuotedDocuments => new()
+    {
+        { DocumentKind.TRADE_PLAN, Sample("5D", "\"5D\"").Replace("tp1", "\"tp1\"").Replace("LONG", "'LONG'") },
+        { DocumentKind.RISK_POLICY, "NAME: rp1\nMAX_POSITION_RISK_PCT: \"0.02\"\n" },
+        { DocumentKind.SIMULATION, "NAME: sim1\nSTRATEGIES:\n  - STRATEGY_ID: s1\nINITIAL_CASH: 10000\nFROM: '2023-07-01'\nTO: 2024-06-30\n" },
+    };
+
+    // A quoted scalar compiles as the same value unquoted.
+    [Theory, MemberData(nameof(QuotedDocuments))]
+    public void AQuotedScalarCompilesAsTheSameValueUnquoted(DocumentKind kind, string yaml) =>
+        Assert.Equal(Lang.Compile(kind, yaml.Replace("\"", "").Replace("'", "")).Artifacts.Manifest.ArtifactHash,
+            Lang.Compile(kind, yaml).Artifacts?.Manifest.ArtifactHash);
+
     // J5
     [Theory]
     [InlineData("close_px >", ValidationCode.INVALID_EXPRESSION_SYNTAX, "20:18-20:18")]
@@ -103,6 +116,16 @@ public class LanguageServiceTests
     [InlineData("nope > 1", ValidationCode.INVALID_REFERENCE, "20:8-20:12")]
     public void ExpressionFaultsAreReported(string expression, ValidationCode code, string range) =>
         AssertSingleError(Sample("IS: close_px > 10", "IS: " + expression), code, range);
+
+    // MEASUREMENT and FILTER are expressions as IS is: checked and completed.
+    [Fact]
+    public void MeasurementAndFilterAreCheckedAndCompletedAsExpressions()
+    {
+        AssertSingleError(Sample("Close", "Close - (Open"), ValidationCode.INVALID_EXPRESSION_SYNTAX, "11:17-11:30");
+        AssertSingleError(Sample("Close", "Close - nosuch"), ValidationCode.INVALID_REFERENCE, "11:25-11:31");
+        AssertSingleError(Sample("Close", "Close\n    FILTER: Volume >"), ValidationCode.INVALID_EXPRESSION_SYNTAX, "12:20-12:20");
+        Assert.Contains("Open", Labels(Lang.GetNextCompletions(DocumentKind.TRADE_PLAN, TradePlan[..TradePlan.IndexOf("Close")])));
+    }
 
     // J5: derived indicators measure other indicators; a loop among them is a cycle.
     [Fact]

@@ -60,4 +60,32 @@ public class CriteriaTreeMachineTests
         Assert.Equal((false, "root,stop"), Step(11, ""));
         Assert.Equal(new[] { "comply root", "comply stop", "reset stop", "comply root", "comply entry", "comply entry", "reset entry" }, events);
     }
+
+    [Fact]
+    public void AnAbortBesideARouteTimedOutBackToTheParentLeavesOneRouteThere()
+    {
+        // enter (A) -> cross (B, TIMEOUT 1 min) beside bail (C, ABORT); cross times out back to enter, then bail aborts.
+        var root = new CriteriaNode
+        {
+            Id = "enter", ComplyExpression = "A",
+            Children =
+            [
+                new() { Id = "cross", ComplyExpression = "B", Timeout = TimeSpan.FromMinutes(1) },
+                new() { Id = "bail", ComplyExpression = "C", Effect = CriteriaEffect.ABORT }
+            ]
+        };
+        var configs = new[] { new SignalConfig { Name = "A" }, new SignalConfig { Name = "B" }, new SignalConfig { Name = "C" } };
+        var machine = new CriteriaTreeMachine();
+        string Step(int minute, string on)
+        {
+            machine.Step(new ComplianceChecker(), root, configs.ToDictionary(c => c.Name, c => (on.Contains(c.Name), c)), false,
+                new DateTime(2024, 1, 2, 10, minute, 0, DateTimeKind.Utc), null, null);
+            return string.Join(",", machine.Routes.Select(r => r.Current.Node.Id));
+        }
+
+        Assert.Equal("cross,bail", Step(0, "A"));
+        Assert.Equal("enter,bail", Step(2, ""));
+        Assert.Equal("enter", Step(3, "C"));
+        Assert.Equal("cross,bail", Step(4, "A"));
+    }
 }

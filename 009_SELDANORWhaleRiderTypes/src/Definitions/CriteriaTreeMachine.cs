@@ -147,7 +147,7 @@ public class CriteriaTreeMachine
                     break;
                 }
 
-                // Every route under the parent is replaced by a single route starting at the
+                // Every route at or under the parent is replaced by a single route starting at the
                 // parent, which cancels the sibling branches.
                 var collapsed = CollapseToParent(parent, parentByNodeId, now);
                 processedRoutes.Add(collapsed);
@@ -253,8 +253,8 @@ public class CriteriaTreeMachine
     }
 
     /// <summary>
-    /// Removes every route under the parent and inserts one route at the parent, in the slot of the
-    /// earliest removed route, so the order of the other routes is kept. Throws when no route lies
+    /// Removes every route at or under the parent and inserts one route at the parent, in the slot of
+    /// the earliest removed route, so the order of the other routes is kept. Throws when no route lies
     /// under the parent.
     /// </summary>
     private RouteState CollapseToParent(CriteriaNode parent, IReadOnlyDictionary<string, CriteriaNode> parentByNodeId, DateTime now)
@@ -265,7 +265,7 @@ public class CriteriaTreeMachine
         }
 
         var affectedRoutes = Routes
-            .Where(route => IsDescendantOf(route.Current.Node.Id, parent.Id, parentByNodeId))
+            .Where(route => route.Current.Node.Id == parent.Id || IsDescendantOf(route.Current.Node.Id, parent.Id, parentByNodeId))
             .ToArray();
 
         if (affectedRoutes.Length == 0)
