@@ -192,10 +192,19 @@ namespace SELDANOR.Framework.Messaging.Utils
 
                 foreach (var message in response.Messages)
                 {
-                    // The body is deserialized before being handed on. A malformed body throws
-                    // here, which ends the enumeration and the receive loop.
-                    result = (message,
-                        JsonConvert.DeserializeObject<QueueMessage>(message.Body));
+                    // The body is deserialized before being handed on. A malformed body, or one
+                    // naming a type this program lacks, is logged and skipped; it is not deleted,
+                    // so it goes back to the queue and its redrive policy.
+                    try
+                    {
+                        result = (message,
+                            JsonConvert.DeserializeObject<QueueMessage>(message.Body));
+                    }
+                    catch (JsonException ex)
+                    {
+                        await _logger.LogAsync(RSLogLevel.Error, $"Skipped unreadable SQS message MessageId={message.MessageId}. Exception={ex.Message}");
+                        continue;
+                    }
                     yield return result; 
                 }
             }

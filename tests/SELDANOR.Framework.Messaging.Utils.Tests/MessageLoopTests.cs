@@ -87,6 +87,27 @@ public class MessageLoopTests(SqsFixture sqs)
     }
 
     [Fact]
+    public async Task UnreadableMessagesAreSkippedAndLeftWhileTheLoopGoesOn()
+    {
+        var url = await sqs.CreateFifoQueueAsync("unreadable");
+        string[] bodies = ["not json", "{\"MessageType\":\"No.Such.Type, Nowhere\"}",
+            .. new[] { 1, 2 }.Select(i => JsonConvert.SerializeObject(new QueueMessage { DataObject = new Order(i), MessageType = typeof(Order) }))];
+        for (var i = 0; i < bodies.Length; i++)
+            await sqs.Client.SendMessageAsync(new SendMessageRequest(url, bodies[i]) { MessageGroupId = i < 2 ? $"bad{i}" : "good", MessageDeduplicationId = $"d{i}" });
+        var handled = new ConcurrentQueue<object>();
+        var loop = Loop(url, null, new Logic<Order>(handled));
+
+        var running = Task.Run(loop.StartAsync);
+        SpinWait.SpinUntil(() => handled.Count == 2 || running.IsCompleted, TimeSpan.FromSeconds(20));
+        await loop.StopAsync();
+        await running.WaitAsync(TimeSpan.FromSeconds(20));
+
+        Assert.Equal(new object[] { new Order(1), new Order(2) }, handled);
+        var attributes = await sqs.Client.GetQueueAttributesAsync(url, ["All"]);
+        Assert.Equal(2, attributes.ApproximateNumberOfMessages + attributes.ApproximateNumberOfMessagesNotVisible);
+    }
+
+    [Fact]
     public async Task LoopWithoutHealthCheckSendsShutdownEventWhenStopped()
     {
         var handled = new ConcurrentQueue<object>();

@@ -235,3 +235,39 @@ public class WebServiceTests(WebServiceFixture web) : IClassFixture<WebServiceFi
         Assert.Contains("errors", (await GraphQLAsync("{ items { id } }", null)).Item2);
     }
 }
+
+public class DataLoaderTests
+{
+    public class NodeDto : IdentityDto
+    {
+        public string Name { get; set; }
+        public string ParentName { get; set; }
+        public int Num { get; set; }
+        public int ParentNum { get; set; }
+        public NodeDto Child { get; set; }
+    }
+
+    private static MemoryRepositoryFactory Repositories(NodeDto row)
+    {
+        var repositories = new MemoryRepositoryFactory();
+        ((MemoryRepositoryFactory.MemoryRepository<NodeDto>)repositories.Get<NodeDto>()).Rows.Add(row);
+        return repositories;
+    }
+
+    [Fact]
+    public async Task SingleChildFormLeavesAChildlessParentNull()
+    {
+        NodeDto[] parents = [new() { Name = "p1" }, new() { Name = "p2" }];
+        await parents.LoadChild<NodeDto, NodeDto>(Repositories(new() { Name = "c", ParentName = "p1" }), x => x.Child, x => x.Name, x => x.ParentName);
+        Assert.Equal("c", parents[0].Child.Name);
+        Assert.Null(parents[1].Child);
+    }
+
+    [Fact]
+    public async Task KeysOfAValueTypeAreReadThroughTheConversion()
+    {
+        NodeDto[] parents = [new() { Num = 1 }];
+        await parents.LoadChild<NodeDto, NodeDto>(Repositories(new() { Num = 3, ParentNum = 1 }), x => x.Child, x => x.Num, x => x.ParentNum);
+        Assert.Equal(3, parents[0].Child.Num);
+    }
+}

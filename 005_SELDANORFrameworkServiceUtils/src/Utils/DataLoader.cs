@@ -87,10 +87,9 @@ namespace SELDANOR.Framework.Service.Utils.Utils
                     foreach (var parent in parents)
                     {
                         var key = parentTypeAccessor[parent, parentKeyField].ToString();
-                        // This indexer throws KeyNotFoundException for a parent with no matching
-                        // child.
-                        var value = loadChildrenDictionary[key];
-                        parentTypeAccessor[parent, loadField] = value;
+                        // A parent with no matching child keeps its load field as it is.
+                        if (loadChildrenDictionary.TryGetValue(key, out var value))
+                            parentTypeAccessor[parent, loadField] = value;
                     }
                 }
             }
@@ -134,12 +133,12 @@ namespace SELDANOR.Framework.Service.Utils.Utils
         }
 
         /// <summary>
-        /// Only direct member access such as x =&gt; x.Name is accepted; the cast fails for bodies
-        /// wrapped in a conversion, such as value-type members boxed to object.
+        /// Member access such as x =&gt; x.Name; a body wrapped in a conversion, such as a
+        /// value-type member boxed to object, is read through it.
         /// </summary>
         private static string GetFieldName<T>(Expression<Func<T, object>> function)
         {
-            return ((MemberExpression)function.Body).Member.Name;
+            return ((MemberExpression)(function.Body is UnaryExpression conversion ? conversion.Operand : function.Body)).Member.Name;
         }
     }
 }
