@@ -131,7 +131,8 @@ public static class ExpressionUtils
             var type = obj.GetType();
 
             // The key is the runtime type, not T, so one cached delegate serves every object of
-            // the same concrete type; the Args, with their types, are compiled in and so are part of the key.
+            // the same concrete type. The Args, with their types, are compiled into the delegate,
+            // so they are part of the key.
             var args = JsonConvert.SerializeObject(normalizedExpression.Args?.Select(arg => new[] { arg?.GetType().FullName, arg }));
             var compiled = (Func<object, object>)_objectExpressionCache.GetOrAdd((type, normalizedExpression.Expression, args), key =>
             {

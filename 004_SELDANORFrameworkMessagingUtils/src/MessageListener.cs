@@ -202,7 +202,7 @@ namespace SELDANOR.Framework.Messaging.Utils
                     }
                     catch (JsonException ex)
                     {
-                        await _logger.LogAsync(RSLogLevel.Error, $"Skipped unreadable SQS message MessageId={message.MessageId}. Exception={ex.Message}");
+                        await _logger.LogAsync(RSLogLevel.Error, $"Skipped unreadable SQS message MessageId={message.MessageId}. Exception={ex}");
                         continue;
                     }
                     yield return result; 

@@ -255,7 +255,7 @@ public class CriteriaTreeMachine
     /// <summary>
     /// Removes every route at or under the parent and inserts one route at the parent, in the slot of
     /// the earliest removed route, so the order of the other routes is kept. Throws when no route lies
-    /// under the parent.
+    /// at or under the parent.
     /// </summary>
     private RouteState CollapseToParent(CriteriaNode parent, IReadOnlyDictionary<string, CriteriaNode> parentByNodeId, DateTime now)
     {
