@@ -150,7 +150,9 @@ public static class EnumResolver
     /// <returns>The resolved enum value.</returns>
     public static T FromExternalString<T>(this string value) where T : Enum
     {
-        return (T)FromExternalString(value, typeof(T));
+        return FromExternalString(value, typeof(T)) is T resolved
+            ? resolved
+            : throw new ArgumentException($"'{value}' is not a {typeof(T).Name}", nameof(value));
     }
     /// <summary>
     /// Non-generic version for runtime enum types.
@@ -185,7 +187,7 @@ public static class EnumResolver
         }
 
         // The parse also accepts numeric strings such as "2". If it fails, null is returned, and
-        // the generic overload's cast then throws.
+        // the generic overload throws an ArgumentException.
         Enum.TryParse(enumType, value, ignoreCase: true, out object? parsedEnum);
         return parsedEnum;
     }

@@ -336,11 +336,12 @@ public class Filter
             // Types of operands must match
             var leftType = binExpr.Left.Type;
             var rightType = binExpr.Right.Type;
-            // Operand types have to match exactly, so int compared with int? fails here.
-            if (leftType != rightType) return false;
+            // Operand types have to match exactly, so int compared with int? fails here; a null
+            // constant compared with a reference type is typed object and passes.
+            if (leftType != rightType && (leftType.IsValueType || binExpr.Right is not ConstantExpression { Value: null })) return false;
 
-            // Disallow null constants unless type is nullable
-            if (Nullable.GetUnderlyingType(leftType) == null && binExpr.Right is ConstantExpression cExpr)
+            // Disallow null constants unless type is a reference or nullable type
+            if (leftType.IsValueType && Nullable.GetUnderlyingType(leftType) == null && binExpr.Right is ConstantExpression cExpr)
             {
                 if (cExpr.Value == null)
                     return false;

@@ -45,6 +45,13 @@ public class FilterTests
     }
 
     [Fact]
+    public void BuildFromTextComparesAStringPropertyWithNull()
+    {
+        var filter = Filter.Build(typeof(Order), "Note == null");
+        Assert.Equal(("Note", BooleanOperator.Equal, (object)null), (filter.Property, filter.Operator, filter.Value));
+    }
+
+    [Fact]
     public void BuildFromDtosOrsTheUniqueKeysOfEachEntity()
     {
         var filter = Filter.Build(new[] { new Order { Ticker = "A", Qty = 1 }, new Order { Ticker = "B", Qty = 2 } });
