@@ -14,7 +14,7 @@ public static class ExpressionUtils
     // keyed by (input type + result type + expression text + variable names)
     private static readonly ConcurrentDictionary<string, object> _compiledExpressionCache = [];
 
-    // keyed by (Type + Expression)
+    // keyed by (Type + Expression + Args)
     private static readonly ConcurrentDictionary<(Type Type, string Expression, string Args), Delegate> _objectExpressionCache = [];
 
     public static CompiledExpression<bool, bool> CompileBoolean(

@@ -106,15 +106,17 @@ namespace SELDANOR.Framework.Common.Utils
                         // holds in batches, and clear the fields itself.
                         _setLoopCancellationTokenSource.Cancel();
 
-                        if (_setLoopTask != null)
+                        // The worker nulls _setLoopTask as it ends, so the task is read once.
+                        var setLoopTask = _setLoopTask;
+                        if (setLoopTask != null)
                         {
-                            if (!_setLoopTask.IsCompleted)
+                            if (!setLoopTask.IsCompleted)
                             {
                                 try
                                 {
                                     // A synchronous wait inside the lock, so no Cache call can add
                                     // items while the worker drains.
-                                    _setLoopTask.Wait();
+                                    setLoopTask.Wait();
                                 }
                                 catch (AggregateException ex)
                                 {
@@ -125,9 +127,8 @@ namespace SELDANOR.Framework.Common.Utils
                             }
 
                             // A faulted loop may not have reached its own ClearAsync, so the
-                            // fields are reset here for the next Cache; a loop that ended cleanly
-                            // has already nulled _setLoopTask.
-                            if (_setLoopTask?.Status == TaskStatus.Faulted)
+                            // fields are reset here for the next Cache.
+                            if (setLoopTask.Status == TaskStatus.Faulted)
                                 await ClearAsync();
                         }
                     }
@@ -216,14 +217,15 @@ namespace SELDANOR.Framework.Common.Utils
                         }
                     }
                 }
-                catch (OperationCanceledException)
+                catch (OperationCanceledException) when (cancellationTokenSource.IsCancellationRequested)
                 {
                     break;
                 }
                 catch (Exception ex)
                 {
-                    // A failed store drops its batch and the worker goes on consuming, so Cache
-                    // never blocks on a collection nobody drains.
+                    // A failed store, a timed-out one (TaskCanceledException) too, drops its batch
+                    // and the worker goes on consuming, so Cache never blocks on a collection
+                    // nobody drains.
                     _logger?.Log(RSLogLevel.Error, $"LocalCache.BulkLoad Error. Exception={ex}");
                     entities.Clear();
                 }
@@ -368,6 +370,7 @@ namespace SELDANOR.Framework.Common.Utils
                 // Swallow exceptions during Dispose
             }
 
+            _leadTimeTimer?.Dispose();
             GC.SuppressFinalize(this);
         }
     }

@@ -28,12 +28,15 @@ public sealed class SqlVisitor : ExpressionVisitor
         // Every binary node is wrapped in parentheses, so tree precedence carries over without SQL
         // precedence rules, e.g. (a = 1) AND ((b > 2) OR (c < 3)).
         _sql.Append('(');
-        Visit(node.Left);
-        // A comparison with null is written IS NULL / IS NOT NULL, since = NULL is never true.
-        _sql.Append(node.Right is ConstantExpression { Value: null } && node.NodeType is ExpressionType.Equal or ExpressionType.NotEqual
+        // A comparison with null is written IS NULL / IS NOT NULL, since = NULL is never true; a
+        // null on the left is written after the column, e.g. null == Note gives (Note IS NULL).
+        var (left, right) = node.NodeType is ExpressionType.Equal or ExpressionType.NotEqual && IsNull(node.Left) ? (node.Right, node.Left) : (node.Left, node.Right);
+        var isNullTest = node.NodeType is ExpressionType.Equal or ExpressionType.NotEqual && IsNull(right);
+        Visit(left);
+        _sql.Append(isNullTest
             ? (node.NodeType == ExpressionType.Equal ? " IS " : " IS NOT ")
             : GetSqlOperator(node.NodeType));
-        Visit(node.Right);
+        Visit(right);
         _sql.Append(')');
         return node;
     }
@@ -139,6 +142,12 @@ public sealed class SqlVisitor : ExpressionVisitor
                 break;
         }
     }
+
+    /// <summary>
+    /// A null constant, or a captured member whose value is null.
+    /// </summary>
+    private static bool IsNull(Expression expression) => expression is ConstantExpression { Value: null }
+        || expression is MemberExpression { Expression: not (ParameterExpression or UnaryExpression) } member && Evaluate(member) == null;
 
     /// <summary>
     /// Compiles the subexpression with no parameters and runs it; this costs a compile on every

@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.Linq.Expressions;
 using SELDANOR.Framework.Common.Types;
 using SELDANOR.Framework.Common.Types.Dtos;
 using SELDANOR.Framework.Common.Utils;
@@ -70,6 +71,15 @@ public class FilterSqlTests
         Assert.True(parsed.Predicate(order));
         order.Note = "n";
         Assert.False(parsed.Predicate(order));
+    }
+
+    [Fact]
+    public void NullOnEitherSideOrInACapturedValueBecomesIsNull()
+    {
+        string? note = null;
+        Expression<Func<Order, bool>> captured = x => x.Note != note;
+        Assert.Equal("(Note IS NOT NULL)", SqlVisitor.Generate(captured.Body));
+        Assert.Equal("(Note IS NULL)", DynamicExpressionTranslator.Parse(typeof(Order), "null == Note").SqlClause);
     }
 
     [Fact]

@@ -76,6 +76,13 @@ public class LocalCacheTests
         cache.Cache(10);
         await cache.FlushAsync();
         Assert.Equal(10, cache.Batches.Last().Single());
+
+        // A store that times out (TaskCanceledException) drops its batch the same way.
+        var timedOut = new RecordingCache(2, 60_000, batch => batch.Contains(0) ? throw new TaskCanceledException() : false);
+        caching = Task.Run(() => timedOut.Cache(Enumerable.Range(0, 8)));
+        Assert.Same(caching, await Task.WhenAny(caching, Task.Delay(5000)));
+        await timedOut.FlushAsync();
+        Assert.Equal(Enumerable.Range(2, 6), timedOut.Batches.SelectMany(b => b));
     }
 
     [Fact]
