@@ -25,9 +25,9 @@ namespace SELDANOR.Framework.Messaging.Utils
                 await _healthCheckService.StartAsync();
 
             await _logger.LogAsync(Common.Types.Interfaces.RSLogLevel.Info, "Start message loop");
-            // Blocks this thread until the listener's task finishes, so the end-of-loop message is
-            // logged only after listening stops or fails.
-            _messageListener.ListenAsync().Wait();
+            // Awaits the listener's task, so the end-of-loop message is logged only after listening
+            // stops or fails.
+            await _messageListener.ListenAsync();
             await _logger.LogAsync(Common.Types.Interfaces.RSLogLevel.Info, "Ended Message loop");
         }
 

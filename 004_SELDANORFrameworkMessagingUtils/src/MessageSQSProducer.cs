@@ -36,7 +36,7 @@ namespace SELDANOR.Framework.Messaging.Utils
             _requestVisitor = requestConfigurator;
 
             // Smart token calculation for edge cases
-            const int replenishPeriodMs = 100; // 10x per second
+            const int replenishPeriodMs = 100; // 10x per second, or more often for the rest of the rate
 
             // Handle rates under 10/sec with special care
             bool isLowRate = maxProducerRequestsPerSec < (1000 / replenishPeriodMs);
@@ -44,7 +44,7 @@ namespace SELDANOR.Framework.Messaging.Utils
             // and the limiter rejects a zero token limit.
             var replenishmentTime = isLowRate
                 ? TimeSpan.FromMilliseconds(1000.0 / maxProducerRequestsPerSec)  // Single token every N ms
-                : TimeSpan.FromMilliseconds(replenishPeriodMs);                 // Batch tokens
+                : TimeSpan.FromMilliseconds(1000.0 * (maxProducerRequestsPerSec / (1000 / replenishPeriodMs)) / maxProducerRequestsPerSec); // Batch tokens, sooner when the rate is not a multiple of 10
 
             int tokensPerTick = isLowRate
                 ? 1                                                            // One token per period
@@ -104,24 +104,30 @@ namespace SELDANOR.Framework.Messaging.Utils
             try
             {
                 var enumMessages = ConvertQueueMessagesToBatchRequestEntries(queueMessages);
+                var allSent = true;
 
                 // The batch size must stay within the queue's per-request limit of ten entries; a
-                // value below one makes Batch throw.
+                // value below one makes Batch throw. Every batch is tried, and a load that left
+                // messages unsent then fails, so its caller does not take them as sent.
                 foreach (var requestEntries in enumMessages.Batch(_maxProducerBatchSize))
                 {
-                    await TrySendBatchAsync(requestEntries.ToList());
+                    allSent &= await TrySendBatchAsync(requestEntries.ToList());
                 }
+
+                if (!allSent)
+                    throw new AmazonSQSException($"Some queueMessages were not sent. Queue={_queueUrl}");
             }
             catch (Exception ex)
             {
                 await _logger.LogAsync(RSLogLevel.Error, $"Failed to load queueMessages. Exception={ex}");
+                throw;
             }
         }
 
-        private async Task TrySendBatchAsync(List<SendMessageBatchRequestEntry> batch)
+        private async Task<bool> TrySendBatchAsync(List<SendMessageBatchRequestEntry> batch)
         {
             if (batch.Count == 0)
-                return;
+                return true;
 
             try
             {
@@ -129,7 +135,8 @@ namespace SELDANOR.Framework.Messaging.Utils
                 var response = await _pipeline.ExecuteAsync(async token => await _SQSClient.SendMessageBatchAsync(request, token));
 
                 // A batch call can succeed overall while single entries fail; those entries are
-                // logged only by count and first reason, not resent.
+                // logged by count and first reason and the batch counts as not sent; they are not
+                // resent.
                 if (response.Failed != null && response.Failed.Count > 0)
                 {
                     var firstError = response.Failed.First();
@@ -142,16 +149,19 @@ namespace SELDANOR.Framework.Messaging.Utils
                         $"FirstReason={firstError.Message}, " +
                         $"SenderFault={firstError.SenderFault}"
                     );
+                    return false;
                 }
+                return true;
             }
             catch (Exception ex)
             {
-                // Final safety net - should never happen if Polly is working correctly
+                // Errors that are not retried, or still fail after the retries, end here
                 await _logger.LogAsync(
                     RSLogLevel.Error,
                     $"Failed to send SQS batch after retries. " +
                     $"Queue={_queueUrl}, Exception={ex}"
                 );
+                return false;
             }
         }
 

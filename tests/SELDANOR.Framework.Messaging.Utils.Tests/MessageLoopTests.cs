@@ -108,6 +108,20 @@ public class MessageLoopTests(SqsFixture sqs)
     }
 
     [Fact]
+    public async Task StartReturnsToItsCallerWhileListening()
+    {
+        var loop = Loop(await sqs.CreateFifoQueueAsync("start"), null, new Logic<Order>(new ConcurrentQueue<object>()));
+
+        // done once StartAsync has handed its task back
+        var call = Task.Factory.StartNew(loop.StartAsync);
+        var returned = call.Wait(TimeSpan.FromSeconds(5));
+        await loop.StopAsync();
+        await call.Unwrap().WaitAsync(TimeSpan.FromSeconds(20));
+
+        Assert.True(returned);
+    }
+
+    [Fact]
     public async Task LoopWithoutHealthCheckSendsShutdownEventWhenStopped()
     {
         var handled = new ConcurrentQueue<object>();

@@ -1,6 +1,8 @@
+using Amazon.SQS;
 using Amazon.SQS.Model;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using SELDANOR.Framework.Messaging.Interface;
 using SELDANOR.Framework.Messaging.Types;
 
 namespace SELDANOR.Framework.Messaging.Utils.Tests;
@@ -9,6 +11,13 @@ namespace SELDANOR.Framework.Messaging.Utils.Tests;
 public class MessageSQSProducerTests(SqsFixture sqs)
 {
     public record Order(int Id);
+
+    // SQS takes a delay of at most 900 s
+    public class LateVisitor : IMessageRequestVisitor<SendMessageBatchRequestEntry>
+    {
+        public void Visit(SendMessageBatchRequestEntry messageRequest, params object[] args) =>
+            messageRequest.DelaySeconds = Equals(args[0], "late") ? 901 : 0;
+    }
 
     private static (int Id, QueueMessage Body) Read(Message message)
     {
@@ -38,6 +47,22 @@ public class MessageSQSProducerTests(SqsFixture sqs)
         producer.QueueMessage(new Order(5), null, "desk", "7");
         producer.Dispose();
         Assert.Equal(5, Read(Assert.Single(await sqs.ReceiveAsync(url, 1))).Id);
+    }
+
+    [Fact]
+    public async Task FailedEntriesAndFailedBatchesReachTheCaller()
+    {
+        var url = (await sqs.Client.CreateQueueAsync("failures")).QueueUrl;
+        var producer = new MessageSQSProducer(sqs.Logger, sqs.Client, url, 10, 10, 50, 60_000, new LateVisitor());
+        QueueMessage Queued(int id, string group) => new() { DataObject = new Order(id), MessageType = typeof(Order), GroupKeys = [group] };
+
+        // one batch: the late entry fails, the others are sent
+        await Assert.ThrowsAsync<AmazonSQSException>(() => producer.InsertAsync([Queued(1, "now"), Queued(2, "late"), Queued(3, "now")]));
+        Assert.Equal(2, (await sqs.ReceiveAsync(url, 2)).Count);
+
+        await sqs.Client.DeleteQueueAsync(url);
+        await Assert.ThrowsAsync<AmazonSQSException>(() => producer.InsertAsync(Queued(4, "now")));
+        producer.Dispose();
     }
 
     [Fact]
