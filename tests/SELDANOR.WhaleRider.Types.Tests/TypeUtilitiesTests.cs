@@ -138,6 +138,12 @@ public class TypeUtilitiesTests
     }
 
     [Fact]
+    public void EnumsAndNullableEnumsAreNotIntegers()
+    {
+        Assert.False(typeof(Interval).IsInteger() || typeof(Interval?).IsInteger());
+    }
+
+    [Fact]
     public void CryptoHashesSignsAndCompares()
     {
         Assert.Equal("ba7816bf8f01cfea414140de5dae2223b00361a396177a9cb410ff61f20015ad", Crypto.Sha256Hex("abc"));

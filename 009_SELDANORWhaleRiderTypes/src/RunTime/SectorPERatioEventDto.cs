@@ -40,10 +40,9 @@ public class SectorPERatioEventDto : TimeStreamEventBaseDto
     public Sector Sector { get; set; }
 
     /// <summary>
-    /// PE is also marked as a key. Two values for the same sector and time therefore count as
-    /// distinct records, not as an update.
+    /// PE is the measured value, not a key, so a revised value for the same sector and time
+    /// updates that record.
     /// </summary>
-    [UniqueKey]
     [SchemaField("PE", SchemaStructureKind.SCALAR)]
     [Description("P/E Ratio")]
     public double PE { get; set; }

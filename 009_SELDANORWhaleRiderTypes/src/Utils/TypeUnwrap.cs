@@ -16,11 +16,11 @@ public static class TypeUnwrap
         Effective(type) == typeof(bool);
 
     /// <summary>
-    /// Covers only the eight signed and unsigned integral type codes. Char and enums are excluded
-    /// because an enum's type code is its underlying type and is not checked here.
+    /// Covers only the eight signed and unsigned integral type codes. Char and enums are excluded;
+    /// an enum's type code is its underlying type, so enums are ruled out first.
     /// </summary>
     public static bool IsInteger(this Type type) =>
-        Type.GetTypeCode(Effective(type)) is
+        !Effective(type).IsEnum && Type.GetTypeCode(Effective(type)) is
             TypeCode.SByte or TypeCode.Byte or
             TypeCode.Int16 or TypeCode.UInt16 or
             TypeCode.Int32 or TypeCode.UInt32 or

@@ -347,7 +347,8 @@ namespace SELDANOR.WhaleRider.Types.Utils
             var unit = raw[^1];
 
             // NumberStyles.Integer allows surrounding whitespace and a leading sign, so " +5D"
-            // parses. Negative amounts are rejected below.
+            // parses. Negative amounts, and days or hours beyond what a TimeSpan holds, are
+            // rejected below.
             if (!int.TryParse(
                 raw[..^1],
                 NumberStyles.Integer,
@@ -357,7 +358,9 @@ namespace SELDANOR.WhaleRider.Types.Utils
                 return false;
             }
 
-            if (amount < 0)
+            if (amount < 0 ||
+                (unit == 'D' && amount > TimeSpan.MaxValue.TotalDays) ||
+                (unit == 'H' && amount > TimeSpan.MaxValue.TotalHours))
                 return false;
 
             // Example: "2D" gives 2 days, and "90M" gives 1 hour 30 minutes.
