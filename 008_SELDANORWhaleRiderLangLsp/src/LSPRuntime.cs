@@ -10,7 +10,7 @@ namespace SELDANOR.WhaleRider.Lang.Lsp;
 
 /// <summary>
 /// Builds one OmniSharp language server per channel and keeps it running until the client
-/// disconnects or the token is cancelled.
+/// disconnects or the token is cancelled, then disposes it.
 /// </summary>
 public sealed class LspRuntime : ILspRuntime
 {
@@ -36,7 +36,7 @@ public sealed class LspRuntime : ILspRuntime
         if (channel == null)
             throw new ArgumentNullException(nameof(channel));
 
-        var server = await LanguageServer.From(options =>
+        using var server = await LanguageServer.From(options =>
         {
             options
                 .WithInput(channel.Input)
