@@ -242,7 +242,16 @@ namespace SELDANOR.Framework.Common.Utils
                 foreach (var batch in batches)
                 {
                     var batchx = batch.ToList();
-                    await BulkLoadAsync(batchx);
+                    try
+                    {
+                        await BulkLoadAsync(batchx);
+                    }
+                    catch (Exception ex)
+                    {
+                        // A failed store drops only its own batch here too, so the later ones are
+                        // still written.
+                        _logger?.Log(RSLogLevel.Error, $"LocalCache.BulkLoad Error. Exception={ex}");
+                    }
                 }
             }
 
