@@ -151,9 +151,9 @@ public sealed class CompletionCoordinator : ICompletionCoordinator
     }
     
     /// <summary>
-    /// Walks back from the cursor over letters, digits and '_' in the node's RawText. The cursor
-    /// column is used as an index into RawText, which assumes the text begins at column 0 of the
-    /// node's line. For "max_lo" with the cursor at 6 the anchor is (node.Line, 0).
+    /// Walks back from the cursor over letters, digits and '_' in the node's RawText, which begins
+    /// at the node's Indent column. For "max_lo" at Indent 2 with the cursor at 8 the anchor is
+    /// (node.Line, 2).
     /// </summary>
     private static Position ComputeCompletionAnchor(
         YamlNode node,
@@ -167,7 +167,7 @@ public sealed class CompletionCoordinator : ICompletionCoordinator
             return cursor;
 
         // Clamp cursor to line length
-        var caret = Math.Min(cursor.Character, text.Length) - 1;
+        var caret = Math.Min(cursor.Character - node.Indent, text.Length) - 1;
 
         // Walk backwards over identifier characters
         var start = caret;
@@ -195,6 +195,6 @@ public sealed class CompletionCoordinator : ICompletionCoordinator
 
         // start ends one before the first identifier character, so adding 1 points at that
         // character.
-        return new Position(node.Line, start + 1);
+        return new Position(node.Line, node.Indent + start + 1);
     }
 }

@@ -334,11 +334,19 @@ public sealed class ExpressionStateResolver : IExpressionStateResolver
         }
 
         // The first identifier of an expression (no value pending, no kind yet) only sets the
-        // left-hand kind.
+        // left-hand kind. While the cursor is inside it, it is still being typed, and a value is
+        // expected as for empty input.
         if (
             state.LastValueKind ==
                 ExpressionValueKind.UNKNOWN)
         {
+            if (IsCursorInsideToken(token, cursorIndex))
+            {
+                state.ExpectingValue = true;
+
+                return true;
+            }
+
             var initialKind = ResolveIdentifierKind(token, context);
 
             if (initialKind == ExpressionValueKind.UNKNOWN)
@@ -469,8 +477,20 @@ public sealed class ExpressionStateResolver : IExpressionStateResolver
 
         switch (op.Group)
         {
-            // Arithmetic needs a numeric right-hand side and yields a number.
+            // Arithmetic needs a numeric (or unresolved) left side and a numeric right-hand side,
+            // and yields a number.
             case ExpressionOperatorGroup.ARITHMETIC:
+                if (
+                    state.LastValueKind ==
+                        ExpressionValueKind.BOOLEAN ||
+                    state.LastValueKind ==
+                        ExpressionValueKind.STRING ||
+                    state.LastValueKind ==
+                        ExpressionValueKind.ENUM)
+                {
+                    return false;
+                }
+
                 state.ExpectedValueKind =
                     ExpressionValueKind.NUMERIC;
 

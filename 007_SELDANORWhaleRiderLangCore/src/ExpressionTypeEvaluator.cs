@@ -103,15 +103,16 @@ namespace SELDANOR.WhaleRider.Lang.Core
                     new AntlrInputStream(expression);
                 ExpressionLexer lexer =
                     new ExpressionLexer(inputStream);
+                lexer.RemoveErrorListeners();
+                lexer.AddErrorListener(new StrictLexerErrorListener());
                 CommonTokenStream tokenStream =
                     new CommonTokenStream(lexer);
 
                 ExpressionParser parser =
                     new ExpressionParser(tokenStream);
 
-                // Only the parser listeners are removed, so lexer errors still go to the default
-                // console listener and lexing carries on past them. Parse errors still abort
-                // through the bail strategy.
+                // A lexer error throws through the strict listener, and a parse error aborts
+                // through the bail strategy; either gives UNKNOWN.
                 parser.RemoveErrorListeners();
                 parser.ErrorHandler = new BailErrorStrategy();
 

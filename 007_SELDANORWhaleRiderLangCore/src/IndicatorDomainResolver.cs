@@ -61,9 +61,9 @@ public sealed class IndicatorDomainResolver : IIndicatorDomainResolver
         }
 
         // Parsing is case-sensitive, so a value differing from the enum member only in case yields
-        // null. Enum.TryParse also accepts numeric strings, which parse even when they match no
-        // named member.
-        if (!Enum.TryParse<DataDomain>(raw, ignoreCase: false, out var parsed))
+        // null. Enum.TryParse also accepts numeric strings and comma-joined names, so a value that
+        // matches no single defined member yields null as well.
+        if (!Enum.TryParse<DataDomain>(raw, ignoreCase: false, out var parsed) || !Enum.IsDefined(parsed))
         {
             _logger.Log(RSLogLevel.Trace,
                 $"Invalid DOMAIN value '{raw}' on indicator item.");

@@ -57,7 +57,7 @@ namespace SELDANOR.WhaleRider.Lang.Core
         // -------------------------------------------------------
         if (childSchema != null &&
             childSchema.StructureKind != SchemaStructureKind.Sequence &&
-            !childSchema.Name.EndsWith("_ITEM", StringComparison.OrdinalIgnoreCase))
+            childSchema.Name?.EndsWith("_ITEM", StringComparison.OrdinalIgnoreCase) != true)
         {
           if (!string.IsNullOrWhiteSpace(childSchema.Name))
           {

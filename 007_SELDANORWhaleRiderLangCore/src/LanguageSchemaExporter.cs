@@ -59,8 +59,7 @@ namespace SELDANOR.WhaleRider.Lang.Core
                 return ExportField(p, schemaField, visited);
             }).Where(x => x is not null).OrderBy(x => x!.Precedence).ThenBy(x => x!.Name).ToList()!;
 
-            // An empty field list is stored as null rather than as an empty list.
-            schema.Fields = fields.Count == 0 ? null : fields!;
+            schema.Fields = fields!;
 
             // Removing the type on the way out keeps the set a path, not a global seen-list.
             visited.Remove(type);

@@ -41,7 +41,7 @@ namespace SELDANOR.WhaleRider.Lang.Core
                 // Matching is by schema name, case-insensitive, and takes the first child found,
                 // so duplicate keys resolve to the earliest one.
                 var childBinding = binding.Children
-                    .FirstOrDefault(c => string.Equals(c.SchemaNode.Name, attr.Name, StringComparison.OrdinalIgnoreCase) == true);
+                    .FirstOrDefault(c => string.Equals(c.SchemaNode?.Name, attr.Name, StringComparison.OrdinalIgnoreCase) == true);
 
                 if (childBinding is not null)
                 {
@@ -182,7 +182,7 @@ namespace SELDANOR.WhaleRider.Lang.Core
                 if (fieldAttr is not null)
                 {
                     var childBinding = binding.Children
-                        .FirstOrDefault(c => string.Equals(c.SchemaNode.Name, fieldAttr.Name, StringComparison.OrdinalIgnoreCase) == true);
+                        .FirstOrDefault(c => string.Equals(c.SchemaNode?.Name, fieldAttr.Name, StringComparison.OrdinalIgnoreCase) == true);
 
                     if (childBinding is not null)
                     {

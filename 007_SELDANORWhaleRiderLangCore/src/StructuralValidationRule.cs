@@ -58,7 +58,7 @@ namespace SELDANOR.WhaleRider.Lang.Core
                                       code: ValidationCode.INVALID_SEQUENCE_USAGE,
                                       codeParams: [
                                         '-'.ToString(),
-                                        currentBinding!.SchemaNode!.Name,
+                                        currentBinding!.Parent?.SchemaNode?.Name,
                                       ],
                                       currentBinding: currentBinding);
                 }

@@ -109,7 +109,7 @@ public sealed class TolerantYamlParser
             string content =
                 isVirtual
                     ? string.Empty
-                    : StripIndent(normalized, indent);
+                    : StripIndent(normalized, normalized.Length - normalized.TrimStart(' ', '\t').Length);
 
             // The classifier gets a node with no Parent here. So a bare identifier at top level or
             // under a key is KEY_COLON, never VALUE.
@@ -175,7 +175,7 @@ public sealed class TolerantYamlParser
                     CountLeadingIndent(after);
 
                 string afterText =
-                    after.Substring(afterSpaces);
+                    after.TrimStart(' ', '\t');
 
                 if (!string.IsNullOrWhiteSpace(afterText))
                 {
@@ -362,8 +362,8 @@ public sealed class TolerantYamlParser
 
             if (c == '\t')
             {
-                // Each tab counts as a full indent unit. StripIndent, however, removes by
-                // character count, so lines that mix tabs and spaces can strip a different amount.
+                // Each tab counts as a full indent unit. StripIndent is given the character count
+                // of the indent instead, so a tab strips one character.
                 indent += _indentUnit;
                 continue;
             }

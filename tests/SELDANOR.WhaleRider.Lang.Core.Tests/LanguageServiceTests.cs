@@ -1,8 +1,11 @@
 using OmniSharp.Extensions.LanguageServer.Protocol;
+using OmniSharp.Extensions.LanguageServer.Protocol.Models;
 using SELDANOR.Framework.Common.Utils;
+using SELDANOR.Framework.Service.Utils.Utils;
 using SELDANOR.WhaleRider.Contracts;
 using SELDANOR.WhaleRider.Types.Definitions;
 using SELDANOR.WhaleRider.Types.Utils;
+using Unity;
 
 namespace SELDANOR.WhaleRider.Lang.Core.Tests;
 
@@ -17,6 +20,8 @@ public class LanguageServiceTests
         LangCoreServices.GetlanguageService<WhaleRiderSchemaBuilder>(Logger, 2);
 
     private static readonly string TradePlan = File.ReadAllText("sample.trade-plan.yaml").Replace("\r\n", "\n");
+    private static readonly SchemaNode TradePlanRoot =
+        LangCoreServices.GetSchemaRootProvider<WhaleRiderSchemaBuilder>(Logger).GetDocumentRoot(DocumentUri.From("file:///a.trade-plan.yaml"));
 
     private static string Sample(string find, string replace)
     {
@@ -93,6 +98,7 @@ public class LanguageServiceTests
     [InlineData("HOLDING_MAX_PERIOD: 5D", "HOLDING_MAX_PERIOD: 5W", ValidationCode.INVALID_SCALAR_TYPE, "3:22-3:24")]
     [InlineData("IS: close_px > 10\n", "IS: close_px > 10\n  - NAME: up\n    IS: close_px < 5\n", ValidationCode.DUPLICATE_NAME, "21:10-21:12")]
     [InlineData("SIDE: LONG\n", "SIDE: LONG\n  FOO: 1\n", ValidationCode.INVALID_STRUCTURE, "1:0-1:10")]
+    [InlineData("5D", "5D\n  - x", ValidationCode.INVALID_SEQUENCE_USAGE, "4:2-4:3")]
     public void ABadDocumentFailsWithItsCodeAndRange(string find, string replace, ValidationCode code, string range) =>
         AssertSingleError(Sample(find, replace), code, range);
 
@@ -108,6 +114,28 @@ public class LanguageServiceTests
     public void AQuotedScalarCompilesAsTheSameValueUnquoted(DocumentKind kind, string yaml) =>
         Assert.Equal(Lang.Compile(kind, yaml.Replace("\"", "").Replace("'", "")).Artifacts.Manifest.ArtifactHash,
             Lang.Compile(kind, yaml).Artifacts?.Manifest.ArtifactHash);
+
+    // A tab indents as one indent unit of spaces would, and the text after it is kept whole.
+    [Theory]
+    [InlineData("  HOLDING_MAX_PERIOD: 5D", "\tHOLDING_MAX_PERIOD: 5D")]
+    [InlineData("    - AAPL", "    -\t")]
+    public void ATabReadsAsOneIndentUnitOfSpaces(string find, string tabbed)
+    {
+        var spaced = Lang.Compile(DocumentKind.TRADE_PLAN, Sample(find, tabbed.Replace("\t", "  ")));
+        var withTab = Lang.Compile(DocumentKind.TRADE_PLAN, Sample(find, tabbed));
+        Assert.Equal((spaced.Status, spaced.Artifacts?.Manifest.ArtifactHash), (withTab.Status, withTab.Artifacts?.Manifest.ArtifactHash));
+        Assert.Equal(spaced.Diagnostics.Select(d => (d.Code, d.Range)), withTab.Diagnostics.Select(d => (d.Code, d.Range)));
+    }
+
+    // Materializing skips keys the schema does not know, at the top and nested.
+    [Fact]
+    public void MaterializingSkipsKeysTheSchemaDoesNotKnow()
+    {
+        var yaml = LangCoreServices.GetTolerantYamlParser(Logger, 2).Parse("NAME: tp1\nFOO: 1\nRISK:\n  FOO: 1\n  HOLDING_MAX_PERIOD: 5D\n").Root;
+        var binding = LangCoreServices.GetSchemaBinder(Logger).Bind(yaml, TradePlanRoot).Root;
+        var plan = (TradePlanDto)new SchemaBindingMaterializer().Materialize(binding, typeof(TradePlanDto));
+        Assert.Equal(("tp1", TimeSpan.FromDays(5)), (plan.Name, plan.Risk.HoldingMaxPeriod));
+    }
 
     // J5
     [Theory]
@@ -159,6 +187,11 @@ public class LanguageServiceTests
         Assert.Contains(args.Variants, v => v.Name == "MACD");
     }
 
+    // A type with no schema fields exports an empty field list.
+    [Fact]
+    public void ATypeWithNoSchemaFieldsExportsAnEmptyFieldList() =>
+        Assert.Empty(new LanguageSchemaExporter().Export(typeof(object)).Fields);
+
     // J7
     [Fact]
     public void CompletionOffersKeysValuesSequenceItemsAndExpressionTokens()
@@ -177,6 +210,39 @@ public class LanguageServiceTests
         var signal = TradePlan[..TradePlan.IndexOf("  - NAME: up")] + "  - NAME: up\n    IS: ";
         Assert.Equal(["(", "close_px"], Labels(Lang.GetNextCompletions(DocumentKind.TRADE_PLAN, signal)));
         Assert.Contains(">", Labels(Lang.GetNextCompletions(DocumentKind.TRADE_PLAN, signal + "close_px ")));
+    }
+
+    // An identifier still being typed at the start expects a value, as an empty expression does.
+    [Fact]
+    public void AnIdentifierBeingTypedAtTheStartExpectsAValueAsAnEmptyExpressionDoes()
+    {
+        var resolver = new ExpressionStateResolver(Logger, new ExpressionOperatorRegistry());
+        ExpressionState Resolve(string text, int cursor) =>
+            resolver.Resolve(new ExpressionTokenizer(Logger).Tokenize(text, cursor), ExpressionCompletionContext.Default, cursor);
+        Assert.Equivalent(Resolve("", 0), Resolve("clo", 2));
+    }
+
+    // The completion anchor is the column where the typed word begins, its line's indent included.
+    [Fact]
+    public void TheCompletionAnchorIsWhereTheTypedWordBegins()
+    {
+        var recorder = new AnchorRecorder();
+        var coordinator = new CompletionCoordinator(Logger, LazyContainer.Container.Resolve<ISemanticCursorContextResolver>(), recorder, recorder, recorder);
+        var cursor = new Position(2, 6);
+        var yaml = LangCoreServices.GetTolerantYamlParser(Logger, 2).Parse("NAME: tp1\nRISK:\n  HOLD", cursor).Root;
+        coordinator.Complete(LangCoreServices.GetSchemaBinder(Logger).Bind(yaml, TradePlanRoot), cursor);
+        Assert.Equal((2, 2), (recorder.Anchor!.Line, recorder.Anchor.Character));
+    }
+
+    private sealed class AnchorRecorder : ICompletionProvider
+    {
+        public Position? Anchor;
+
+        public IEnumerable<CompletionItem> Provide(CompletionRequestContext context)
+        {
+            Anchor = context.CompletionAnchor;
+            return [];
+        }
     }
 
     // The ARGS of a step is chosen by its TYPE and keeps its own name.
