@@ -20,7 +20,7 @@ namespace SELDANOR.Framework.Messaging.Utils
             _messageResolver = messageResolver;
         }
         /// <summary>
-        /// Any exception is logged and swallowed, so one bad message does not stop the caller.
+        /// Any exception is logged and rethrown, so the caller sees that the message failed.
         /// </summary>
         public async Task RunAsync(QueueMessage queueMessage, CancellationToken cancellationToken, params object[] args)
         {
@@ -32,6 +32,7 @@ namespace SELDANOR.Framework.Messaging.Utils
             catch (Exception ex)
             {
                 await _logger.LogAsync(RSLogLevel.Error, $"Failed to handle message, Exception={ex}", false);
+                throw;
             }
         }
 

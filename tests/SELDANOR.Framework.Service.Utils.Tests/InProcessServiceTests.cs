@@ -53,7 +53,12 @@ public class MessageHookServiceTests
     public class OrderLogic : IBusinessLogic<Order>
     {
         public readonly List<(string, object)> Calls = new();
-        public Task RunAsync(Order message, CancellationToken cancellationToken, params object[] args) { Calls.Add((message.Id, args[0])); return Task.CompletedTask; }
+        public Task RunAsync(Order message, CancellationToken cancellationToken, params object[] args)
+        {
+            if (message.Id == "fail") throw new InvalidOperationException(message.Id);
+            Calls.Add((message.Id, args[0]));
+            return Task.CompletedTask;
+        }
         public Task CloseAsync() => Task.CompletedTask;
     }
 
@@ -92,5 +97,13 @@ public class MessageHookServiceTests
         await hook.HandleAsync(new QueueMessage { DataObject = "{\"Id\":\"o1\"}", MessageType = typeof(Order), Headers = headers });
 
         Assert.Equal([("o1", (object)headers)], ((OrderLogic)container.Resolve<IBusinessLogic>("order")).Calls);
+    }
+
+    [Fact]
+    public async Task AMessageWhoseLogicFailsFailsTheHook()
+    {
+        var hook = new OrderHook(new UnityContainer());
+
+        await Assert.ThrowsAsync<InvalidOperationException>(() => hook.HandleAsync(new QueueMessage { DataObject = "{\"Id\":\"fail\"}", MessageType = typeof(Order) }));
     }
 }

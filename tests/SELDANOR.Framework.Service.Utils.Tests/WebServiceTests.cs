@@ -1,12 +1,11 @@
 using System.IdentityModel.Tokens.Jwt;
 using System.Net;
+using System.Net.Sockets;
 using System.Net.Http.Headers;
 using System.Security.Claims;
 using System.Security.Cryptography;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
-using Microsoft.AspNetCore.Hosting.Server;
-using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
 using Microsoft.Extensions.Caching.Memory;
@@ -114,8 +113,8 @@ public class ItemMutation(IHttpContextAccessor accessor, IRepositoryFactory repo
 }
 
 /// <summary>
-/// The web service under test: Kestrel on 127.0.0.1 with JWT auth, a policy-guarded endpoint, GraphQL, and the
-/// token issuer's JWKS served at /issuer/.well-known/jwks.json.
+/// The web service under test: Kestrel on 127.0.0.1 with JWT auth trusting the issuer {address}/issuer and the audience
+/// web-test, a policy-guarded endpoint, GraphQL, and the JWKS served at /{any issuer name}/.well-known/jwks.json.
 /// </summary>
 public sealed class WebServiceFixture : IAsyncLifetime
 {
@@ -136,7 +135,7 @@ public sealed class WebServiceFixture : IAsyncLifetime
         protected override void ConfigureEndpoints(IEndpointRouteBuilder endpoints)
         {
             var rsa = fixture._key.Rsa.ExportParameters(false);
-            endpoints.MapGet("/issuer/.well-known/jwks.json", () => Results.Json(new
+            endpoints.MapGet("/{issuer}/.well-known/jwks.json", () => Results.Json(new
             {
                 keys = new[] { new { kty = "RSA", kid = "k1", use = "sig", alg = "RS256", n = Base64UrlEncoder.Encode(rsa.Modulus), e = Base64UrlEncoder.Encode(rsa.Exponent) } }
             }));
@@ -145,7 +144,8 @@ public sealed class WebServiceFixture : IAsyncLifetime
         }
 
         protected override IAuthBuilder CreateAuthBuilder(IUnityContainer container) => new JwtKeyEndpointAuthBuilder(
-            new CognitoJwksSigningKeyProvider(new HttpClient(), new MemoryCache(new MemoryCacheOptions()), TimeSpan.FromMinutes(5), TimeSpan.FromMinutes(10)));
+            new CognitoJwksSigningKeyProvider(new HttpClient(), new MemoryCache(new MemoryCacheOptions()), TimeSpan.FromMinutes(5), TimeSpan.FromMinutes(10)),
+            [fixture.Issuer], ["web-test"]);
 
         public override IDependencyRegistration CreateDependencyRegistration(IUnityContainer container, string serviceTypeName) =>
             new Registration(serviceTypeName, _logger, container);
@@ -160,16 +160,19 @@ public sealed class WebServiceFixture : IAsyncLifetime
     public async Task InitializeAsync()
     {
         var logger = new UnityContainer().GetLogger(10, 100, "log4net.config", 100);
-        _host = Host.CreateDefaultBuilder().ConfigureWebHostDefaults(web => web
-            .UseUrls("http://127.0.0.1:0").UseStartup(_ => new Service(this, logger))).Build();
-        await _host.StartAsync();
-        var address = _host.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>()!.Addresses.First();
-        Client = new HttpClient { BaseAddress = new Uri(address) };
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        var address = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}";
+        probe.Stop();
         Issuer = $"{address}/issuer";
+        _host = Host.CreateDefaultBuilder().ConfigureWebHostDefaults(web => web
+            .UseUrls(address).UseStartup(_ => new Service(this, logger))).Build();
+        await _host.StartAsync();
+        Client = new HttpClient { BaseAddress = new Uri(address) };
     }
 
-    public string Token(string organizationId, string role, SecurityKey? signingKey = null) => new JwtSecurityTokenHandler().WriteToken(
-        new JwtSecurityToken(Issuer, "web-test",
+    public string Token(string organizationId, string role, SecurityKey? signingKey = null, string? issuer = null, string audience = "web-test") =>
+        new JwtSecurityTokenHandler().WriteToken(new JwtSecurityToken(issuer ?? Issuer, audience,
             [
                 new Claim("custom:organization_id", organizationId), new Claim("custom:principal_id", "p1"),
                 new Claim("custom:organization_type", "customer"), new Claim("custom:role_type", role), new Claim("custom:principal_type", "human")
@@ -206,6 +209,26 @@ public class WebServiceTests(WebServiceFixture web) : IClassFixture<WebServiceFi
         Assert.Equal(HttpStatusCode.Unauthorized, (await web.SendAsync(HttpMethod.Get, "/admin", null)).Item1);
         Assert.Equal(HttpStatusCode.Unauthorized, (await web.SendAsync(HttpMethod.Get, "/admin", web.Token("org1", "admin", otherKey))).Item1);
         Assert.True(LazyContainer.Container.IsRegistered<IRSLogger>("web-test"));
+    }
+
+    [Fact]
+    public async Task TokensOfAnIssuerOrAudienceNotConfiguredAreRefused()
+    {
+        foreach (var token in new[] { web.Token("org1", "admin", issuer: web.Issuer + "-other"), web.Token("org1", "admin", audience: "other-service") })
+        {
+            Assert.Equal(HttpStatusCode.Unauthorized, (await web.SendAsync(HttpMethod.Get, "/admin", token)).Item1);
+            Assert.Contains("errors", (await GraphQLAsync("{ items { id } }", token)).Item2);
+        }
+    }
+
+    [Fact]
+    public async Task CachedKeysAreNullUntilTheIssuersKeysAreFetched()
+    {
+        var provider = new CognitoJwksSigningKeyProvider(new HttpClient(), new MemoryCache(new MemoryCacheOptions()), TimeSpan.FromMinutes(5), TimeSpan.FromMinutes(10));
+
+        Assert.Null(provider.GetCachedKeys(web.Issuer));
+        await provider.GetSigningKeysAsync(web.Issuer);
+        Assert.Equal("k1", Assert.Single(provider.GetCachedKeys(web.Issuer)).KeyId);
     }
 
     private Task<(HttpStatusCode, string)> GraphQLAsync(string query, string? token) =>

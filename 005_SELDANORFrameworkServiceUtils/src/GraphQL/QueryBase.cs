@@ -14,6 +14,8 @@ using SELDANOR.Framework.Common.Utils;
 using System.Linq.Expressions;
 using Microsoft.IdentityModel.Tokens;
 using SELDANOR.Framework.Service.Utils.Service;
+using Microsoft.AspNetCore.Authentication.JwtBearer;
+using Microsoft.Extensions.Options;
 
 namespace SELDANOR.Framework.Service.Utils.GraphQL
 {
@@ -132,7 +134,14 @@ namespace SELDANOR.Framework.Service.Utils.GraphQL
                     return null;
                 }
 
+                // Only the issuers and audiences that the service's bearer authentication is configured with are trusted.
+                var bearerParameters = (_httpContextAccessor.HttpContext?.RequestServices?.GetService(typeof(IOptionsMonitor<JwtBearerOptions>)) as IOptionsMonitor<JwtBearerOptions>)?.Get(JwtBearerDefaults.AuthenticationScheme).TokenValidationParameters;
                 var issuer = securityToken.Issuer;
+                if (bearerParameters?.ValidIssuers == null || !bearerParameters.ValidIssuers.Contains(issuer))
+                {
+                    return null;
+                }
+
                 var keys = keyProvider.GetCachedKeys(issuer);
                 if (keys == null || keys.Count == 0)
                 {
@@ -147,8 +156,9 @@ namespace SELDANOR.Framework.Service.Utils.GraphQL
                 var validationParameters = new TokenValidationParameters
                 {
                     ValidateIssuer = true,
-                    ValidIssuer = issuer,
-                    ValidateAudience = false,
+                    ValidIssuers = bearerParameters.ValidIssuers,
+                    ValidateAudience = true,
+                    ValidAudiences = bearerParameters.ValidAudiences,
                     ValidateLifetime = true,
                     ValidateIssuerSigningKey = true,
                     RequireSignedTokens = true,

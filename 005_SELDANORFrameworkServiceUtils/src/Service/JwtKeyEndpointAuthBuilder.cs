@@ -16,10 +16,14 @@ namespace SELDANOR.Framework.Service.Utils.Service;
 public sealed class JwtKeyEndpointAuthBuilder : IAuthBuilder
 {
 	private readonly IJwtSigningKeyProvider _jwksProvider;
+	private readonly IEnumerable<string> _validIssuers;
+	private readonly IEnumerable<string> _validAudiences;
 
-	public JwtKeyEndpointAuthBuilder(IJwtSigningKeyProvider jwksProvider)
+	public JwtKeyEndpointAuthBuilder(IJwtSigningKeyProvider jwksProvider, IEnumerable<string> validIssuers, IEnumerable<string> validAudiences)
 	{
 		_jwksProvider = jwksProvider;
+		_validIssuers = validIssuers;
+		_validAudiences = validAudiences;
 	}
 
 	public void Build(IServiceCollection services)
@@ -34,8 +38,8 @@ public sealed class JwtKeyEndpointAuthBuilder : IAuthBuilder
 				ValidateLifetime = true,
 				ValidateIssuerSigningKey = true,
 				ClockSkew = TimeSpan.FromMinutes(1.0),
-				IssuerValidator = (string issuer, SecurityToken token, TokenValidationParameters parameters) => issuer,
-				AudienceValidator = (IEnumerable<string> audiences, SecurityToken token, TokenValidationParameters parameters) => audiences != null && audiences.Any(),
+				ValidIssuers = _validIssuers,
+				ValidAudiences = _validAudiences,
 				IssuerSigningKeyResolver = (string token, SecurityToken securityToken, string kid, TokenValidationParameters parameters) =>
 				{
 					if (string.IsNullOrWhiteSpace(token))
@@ -68,7 +72,11 @@ public sealed class JwtKeyEndpointAuthBuilder : IAuthBuilder
 						{
 							JwtSecurityToken token = jwtSecurityTokenHandler.ReadJwtToken(rawToken);
 							context.HttpContext.Items["jwt_issuer"] = token.Issuer;
-							await _jwksProvider.GetSigningKeysAsync(token.Issuer);
+							// Keys are fetched only from the issuers the service is configured with.
+							if (_validIssuers.Contains(token.Issuer))
+							{
+								await _jwksProvider.GetSigningKeysAsync(token.Issuer);
+							}
 							context.Token = rawToken;
 						}
 					}

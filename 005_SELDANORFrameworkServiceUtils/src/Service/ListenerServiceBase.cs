@@ -24,11 +24,11 @@ namespace SELDANOR.Framework.Service.Utils.Service
             _logger = logger;
             _logger.Log(RSLogLevel.Debug, $"Start Initializing service. Service={serviceTypeName}");
             _serviceTypeName = serviceTypeName;
+            _parameters = parameters;
+            _configuration = configuration;
             if (_listener != null)
                 return;
 
-            _parameters = parameters;
-            _configuration = configuration;
             _listener = Create(container, serviceTypeName).Register();
 
             _logger.Log(RSLogLevel.Debug, $"Finished Initializing service. Service={serviceTypeName}");

@@ -57,6 +57,8 @@ namespace SELDANOR.Framework.Service.Utils.Service
             catch (Exception ex)
             {
                 await _logger.LogAsync(RSLogLevel.Error, $"Failed to run service. Service={_serviceTypeName}, Exception={ex}");
+                // The failure reaches the Lambda host, so the message stays in the queue to be retried.
+                throw;
             }
             finally
             {
