@@ -135,11 +135,6 @@ public class TypeUtilitiesTests
         Assert.True(typeof(long?).IsInteger() && typeof(decimal).IsFloat() && typeof(bool?).IsBoolean());
         Assert.True(typeof(Interval?).IsEnum() && typeof(TimeSpan?).IsDuration() && typeof(DateTimeOffset).IsTime());
         Assert.False(typeof(char).IsInteger() || typeof(double).IsInteger() || typeof(int).IsFloat() || typeof(string).IsTime());
-    }
-
-    [Fact]
-    public void EnumsAndNullableEnumsAreNotIntegers()
-    {
         Assert.False(typeof(Interval).IsInteger() || typeof(Interval?).IsInteger());
     }
 
