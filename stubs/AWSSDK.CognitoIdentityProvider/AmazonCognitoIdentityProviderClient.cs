@@ -1,5 +1,5 @@
 // Stand-in for the AWSSDK.CognitoIdentityProvider package (not served by the registry). Cognito is a
-// sign-in service and is not rebuilt: this plain client only lets part 005 register one per region.
+// sign-in service and is not rebuilt: this plain client only lets SELDANOR.Framework.Service.Utils register one per region.
 using Amazon;
 
 namespace Amazon.CognitoIdentityProvider;

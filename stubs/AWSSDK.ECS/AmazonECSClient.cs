@@ -1,6 +1,6 @@
 // Stand-in for the AWSSDK.ECS package (not served by the registry). ECS runs containers on other
 // machines and is not rebuilt: this in-memory client only keeps each service's desired count and the
-// tasks started and stopped, so that part 005's task runners can run. The task type is EcsTask, so
+// tasks started and stopped, so that SELDANOR.Framework.Service.Utils' task runners can run. The task type is EcsTask, so
 // that `Task` in the runners stays System.Threading.Tasks.Task.
 using System.Collections.Concurrent;
 using Amazon.ECS.Model;

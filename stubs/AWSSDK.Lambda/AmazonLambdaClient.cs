@@ -1,5 +1,5 @@
 // Stand-in for the AWSSDK.Lambda package (not served by the registry): the Lambda Invoke call that
-// part 005's LambdaRunner makes, posted over HTTP to the endpoint in AWS_ENDPOINT_URL_LAMBDA.
+// SELDANOR.Framework.Service.Utils' LambdaRunner makes, posted over HTTP to the endpoint in AWS_ENDPOINT_URL_LAMBDA.
 using Amazon.Lambda.Model;
 
 namespace Amazon.Lambda

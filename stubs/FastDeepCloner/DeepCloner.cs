@@ -1,4 +1,4 @@
-// Stand-in for the FastDeepCloner package (not served by the registry): only what part 002 calls,
+// Stand-in for the FastDeepCloner package (not served by the registry): only what SELDANOR.Framework.Common.Utils calls,
 // DeepCloner.Clone(object, FieldType), a deep copy of an object graph through its properties.
 using System.Collections;
 using System.Reflection;
