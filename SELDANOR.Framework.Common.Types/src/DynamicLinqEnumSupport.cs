@@ -268,11 +268,11 @@ public static class EnumResolver
         {
             var enumValue = field.GetValue(null)!;
 
-            var DescriptionAttribute = field.GetCustomAttribute<DescriptionAttribute>();
+            var descriptionAttribute = field.GetCustomAttribute<DescriptionAttribute>();
 
-            if (DescriptionAttribute != null && !string.IsNullOrWhiteSpace(DescriptionAttribute.Description))
+            if (descriptionAttribute != null && !string.IsNullOrWhiteSpace(descriptionAttribute.Description))
             {
-                result[enumValue] = DescriptionAttribute.Description;
+                result[enumValue] = descriptionAttribute.Description;
             }
         }
 
