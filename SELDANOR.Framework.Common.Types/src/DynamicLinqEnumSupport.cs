@@ -94,10 +94,10 @@ public static class EnumResolver
         // A blank description counts as absent, so the external code is returned instead.
         if (DescriptionCache
             .GetOrAdd(runtimeEnumType, BuildDescriptionMap)
-            .TryGetValue(enumValue, out string? memberValue) &&
-            !string.IsNullOrWhiteSpace(memberValue))
+            .TryGetValue(enumValue, out string? description) &&
+            !string.IsNullOrWhiteSpace(description))
         {
-            return memberValue;
+            return description;
         }
 
         return enumValue.ToExternalString();
@@ -131,10 +131,10 @@ public static class EnumResolver
 
         if (DescriptionCache
             .GetOrAdd(runtimeEnumType, BuildDescriptionMap)
-            .TryGetValue(enumValue, out string? memberValue) &&
-            !string.IsNullOrWhiteSpace(memberValue))
+            .TryGetValue(enumValue, out string? description) &&
+            !string.IsNullOrWhiteSpace(description))
         {
-            return memberValue;
+            return description;
         }
 
         // Unlike the generic overload, this one falls back to the member name and ignores aliases.
