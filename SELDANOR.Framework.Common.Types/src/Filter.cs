@@ -57,9 +57,7 @@ public class Filter
 
                 for (int i = 0; i < constantsCount; i++)
                 {
-                    object value = constantsArray[i];
-                    Filter filter = new Filter(property, BooleanOperator.EQUAL, value);
-                    Fields[i] = filter;
+                    Fields[i] = new Filter(property, BooleanOperator.EQUAL, constantsArray[i]);
                 }
             }
         }
@@ -169,8 +167,7 @@ public class Filter
         IList<Filter> predicatesList = new List<Filter>();
         foreach (T ent in entities)
         {
-            Filter term = ent.ToFilter();
-            predicatesList.Add(term);
+            predicatesList.Add(ent.ToFilter());
         }
 
         // Each entity turns into one term and the terms are ORed; a single entity is folded by the
