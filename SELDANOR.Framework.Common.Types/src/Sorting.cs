@@ -31,8 +31,7 @@ public class Sort
     public Sort(string name, SortDirectionEnum sortDirection)
     {
         this.PropertiesSort = new PropertySort[1];
-        var propertySort = new PropertySort(name, sortDirection);
-        this.PropertiesSort[0] = propertySort;
+        this.PropertiesSort[0] = new PropertySort(name, sortDirection);
     }
 
     /// <summary>
