@@ -87,11 +87,11 @@ public class HttpUtils : IHttpUtils, IDisposable
         }
 
         // Configure rate limiting
-        var p = ratePerSecondLimit >= 10;
-        var period = p ? TimeSpan.FromMilliseconds(100) : TimeSpan.FromMilliseconds(1000d / ratePerSecondLimit);
+        var isHighRate = ratePerSecondLimit >= 10;
+        var period = isHighRate ? TimeSpan.FromMilliseconds(100) : TimeSpan.FromMilliseconds(1000d / ratePerSecondLimit);
         // Integer division: 25/s gives 2 per 100 ms, so the sustained rate is 20/s, while the
         // bucket can still burst up to 25.
-        var permits = p ? Math.Max(1, ratePerSecondLimit / 10) : 1;
+        var permits = isHighRate ? Math.Max(1, ratePerSecondLimit / 10) : 1;
 
         _rateLimiter = new TokenBucketRateLimiter(new TokenBucketRateLimiterOptions
         {
