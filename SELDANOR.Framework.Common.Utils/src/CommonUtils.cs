@@ -26,19 +26,19 @@ public static class CommonUtils
     /// </summary>
     public static bool Contains(this Filter filter, Filter comparedFilter)
     {
-        var rowAndTrue = TruthConditionUtils.ToRowAndTruthMap(filter).Where(x => !x.Value).Select(x => x.Key);
-        var rowAndFalse = TruthConditionUtils.ToRowAndTruthMap(comparedFilter).Where(x => x.Value).Select(x => x.Key);
+        var filterFalseRows = TruthConditionUtils.ToRowAndTruthMap(filter).Where(x => !x.Value).Select(x => x.Key);
+        var comparedTrueRows = TruthConditionUtils.ToRowAndTruthMap(comparedFilter).Where(x => x.Value).Select(x => x.Key);
         var contains = false;
 
-        foreach (var rowT in rowAndTrue)
+        foreach (var filterRow in filterFalseRows)
         {
-            foreach (var rowF in rowAndFalse)
+            foreach (var comparedRow in comparedTrueRows)
             {
-                var sharedKeys = rowT.Keys.Where(rowF.ContainsKey).ToList();
+                var sharedKeys = filterRow.Keys.Where(comparedRow.ContainsKey).ToList();
                 if (sharedKeys.Count > 0)
                 {
                     contains = true;
-                    if (sharedKeys.All(item => rowT[item] == rowF[item]))
+                    if (sharedKeys.All(item => filterRow[item] == comparedRow[item]))
                     {
                         return false;
                     }
