@@ -198,7 +198,7 @@ public static class CommonUtils
         // The first-Thursday arithmetic below needs the ISO 8601 week and its year, e.g. Sunday
         // 2024-01-14 is in ISO week 2 and 2021-01-01 in week 53 of 2020.
         var year = ISOWeek.GetYear(now);
-        var woy = ISOWeek.GetWeekOfYear(now);
+        var weekOfYear = ISOWeek.GetWeekOfYear(now);
         var firstDayOfYear = new DateTime(year, 1, 1);
         // This may be negative, which moves the date back into the previous year. Example: 1 Jan
         // on a Friday gives -1, so firstThursday is 31 Dec.
@@ -208,7 +208,7 @@ public static class CommonUtils
         var cal = CultureInfo.CurrentCulture.Calendar;
         var firstWeek = cal.GetWeekOfYear(firstThursday, CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday);
 
-        var weekNum = woy;
+        var weekNum = weekOfYear;
         // If the first Thursday falls in week 1, the week number is made zero-based before being
         // turned into a day offset.
         if (firstWeek == 1)
@@ -243,10 +243,10 @@ public static class CommonUtils
                 dateTimeResult = dateTime.AddDays(-((dateTime.Day - 1) % numberOfUnits)).Date;
                 break;
             case TimeResolution.Weeks:
-                var fdodw = dateTime.FirstDayOfDateWeek();
+                var firstDayOfWeek = dateTime.FirstDayOfDateWeek();
                 // The remainder is taken on the zero-based ISO week of the year, so each date goes
                 // to the Monday that starts its group of weeks.
-                dateTimeResult = fdodw.AddDays(-7 * ((ISOWeek.GetWeekOfYear(dateTime) - 1) % numberOfUnits));
+                dateTimeResult = firstDayOfWeek.AddDays(-7 * ((ISOWeek.GetWeekOfYear(dateTime) - 1) % numberOfUnits));
                 break;
             case TimeResolution.Months:
                 dateTimeResult = dateTime.AddDays(1 - dateTime.Day).AddMonths(-((dateTime.Month - 1) % numberOfUnits)).Date;
