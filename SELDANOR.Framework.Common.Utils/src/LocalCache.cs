@@ -241,10 +241,10 @@ namespace SELDANOR.Framework.Common.Utils
 
                 foreach (var batch in batches)
                 {
-                    var batchx = batch.ToList();
+                    var batchList = batch.ToList();
                     try
                     {
-                        await BulkLoadAsync(batchx);
+                        await BulkLoadAsync(batchList);
                     }
                     catch (Exception ex)
                     {
