@@ -27,9 +27,9 @@ namespace SELDANOR.Framework.Common.Utils
             // Wait until the tokens are available issuing 1 token per request
             await _tokenBucket.AcquireAsync(logRequests.Count);
 
-            foreach (var (action, e) in logRequests)
+            foreach (var (action, message) in logRequests)
             {
-                action(e);
+                action(message);
             }
 
             // Flush runs once per batch, not per message.
