@@ -26,14 +26,14 @@ public static class DynamicExpressionTranslator
         var sql = SqlVisitor.Generate(lambda.Body);
 
         // IDto predicate for GraphQL backend
-        var dtpParam = Expression.Parameter(typeof(IDto), "x");
+        var dtoParam = Expression.Parameter(typeof(IDto), "x");
         // The predicate takes IDto, so the parameter is cast back to the concrete type; calling it
         // with an IDto of another type throws InvalidCastException.
-        var convert = Expression.Convert(dtpParam, type);
+        var convert = Expression.Convert(dtoParam, type);
         // Swaps every use of the typed parameter for the cast so the body can be reused unchanged
         // under the IDto parameter.
         var rewrittenBody = new ReplaceExpressionVisitor(param, convert).Visit(lambda.Body);
-        var predicate = Expression.Lambda<Func<IDto, bool>>(rewrittenBody, dtpParam)?.Compile();
+        var predicate = Expression.Lambda<Func<IDto, bool>>(rewrittenBody, dtoParam)?.Compile();
 
         return new ParsedDynamicExpression
         {
