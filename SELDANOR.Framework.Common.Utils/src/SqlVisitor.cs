@@ -161,7 +161,7 @@ public sealed class SqlVisitor : ExpressionVisitor
 
     internal static string GetSqlOperator(ExpressionType type)
     {
-        string sqlOperator = type switch
+        return type switch
         {
             ExpressionType.Equal => " = ",
             ExpressionType.NotEqual => " != ",
@@ -178,6 +178,5 @@ public sealed class SqlVisitor : ExpressionVisitor
             ExpressionType.Modulo => " % ",
             _ => throw new NotSupportedException($"Operator '{type}' is not supported.")
         };
-        return sqlOperator;
     }
 }
