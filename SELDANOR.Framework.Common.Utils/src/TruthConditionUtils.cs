@@ -119,8 +119,7 @@ namespace SELDANOR.Framework.Common.Utils;
                     // combinations starting from all true.
                     var valueJump = rowCount / Convert.ToInt32(Math.Pow(2, j + 1));
                     var conditionParam = _params[j];
-                    TruthTableParam param = new TruthTableParam();
-                    param = new TruthTableParam()
+                    TruthTableParam param = new TruthTableParam()
                     {
                         Property = conditionParam.Property,
                         Operator = conditionParam.Operator,
