@@ -77,8 +77,8 @@ namespace SELDANOR.Framework.Common.Utils;
                 {
                     truthInProcess = _operator switch
                     {
-                        BooleanOperator.AndAlso => _filter.GetRowTruth(rowParamOperandAndTruthMap) ? (bool?)truthInProcess.Value : false,
-                        _ => (_filter.GetRowTruth(rowParamOperandAndTruthMap) ? true : (bool?)truthInProcess.Value)
+                        BooleanOperator.AndAlso => _filter.GetRowTruth(rowParamOperandAndTruthMap) ? truthInProcess.Value : false,
+                        _ => (_filter.GetRowTruth(rowParamOperandAndTruthMap) ? true : truthInProcess.Value)
                     };
                 }
             }
