@@ -77,8 +77,8 @@ namespace SELDANOR.Framework.Common.Utils;
                 {
                     truthInProcess = _operator switch
                     {
-                        BooleanOperator.AndAlso => _filter.GetRowTruth(rowParamOperandAndTruthMap) ? (bool?)truthInProcess.Value : false,
-                        _ => (_filter.GetRowTruth(rowParamOperandAndTruthMap) ? true : (bool?)truthInProcess.Value)
+                        BooleanOperator.AndAlso => _filter.GetRowTruth(rowParamOperandAndTruthMap) ? truthInProcess.Value : false,
+                        _ => (_filter.GetRowTruth(rowParamOperandAndTruthMap) ? true : truthInProcess.Value)
                     };
                 }
             }
@@ -119,8 +119,7 @@ namespace SELDANOR.Framework.Common.Utils;
                     // combinations starting from all true.
                     var valueJump = rowCount / Convert.ToInt32(Math.Pow(2, j + 1));
                     var conditionParam = _params[j];
-                    TruthTableParam param = new TruthTableParam();
-                    param = new TruthTableParam()
+                    TruthTableParam param = new TruthTableParam()
                     {
                         Property = conditionParam.Property,
                         Operator = conditionParam.Operator,
