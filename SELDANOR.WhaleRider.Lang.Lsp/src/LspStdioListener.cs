@@ -16,10 +16,10 @@ namespace SELDANOR.WhaleRider.Lang.Lsp
         private readonly ILspRuntime _lspRuntime;
 
 
-        public LspStdioListener(IRSLogger logger, ILspRuntime lspRunTime)
+        public LspStdioListener(IRSLogger logger, ILspRuntime lspRuntime)
         {
             _logger = logger;
-            _lspRuntime = lspRunTime;
+            _lspRuntime = lspRuntime;
         }
 
         public async Task StartAsync(params string[] parameters)

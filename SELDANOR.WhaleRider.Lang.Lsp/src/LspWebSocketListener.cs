@@ -46,13 +46,13 @@ namespace SELDANOR.WhaleRider.Lang.Lsp
         public LspWebSocketListener(
             IRSLogger logger,
             IHealthCheckService healthCheckService,
-            ILspRuntime lspRunTime,
+            ILspRuntime lspRuntime,
             int port,
             string path)
         {
             _logger = logger;
             _healthCheckService = healthCheckService;
-            _lspRuntime = lspRunTime;
+            _lspRuntime = lspRuntime;
             _port = port;
             _path = path;
         }
