@@ -88,13 +88,13 @@ public sealed class DiagnosticsService : IDiagnosticsService
     private static Diagnostic ToLspDiagnostic(ValidationDiagnostic d)
     {
         // Without a code description, the message becomes the single character ">".
-        var fallbackMsg = d.CodeDescription ?? ">";
+        var message = d.CodeDescription ?? ">";
         return new Diagnostic
         {
             Severity = MapSeverity(d.Severity, d.Squiggle),
             Code = d.Code.ToString(),
             Range = d.Range ?? ToFallbackRange(d.Line, d.Indent),
-            Message = fallbackMsg
+            Message = message
         };
     }
 
