@@ -16,12 +16,12 @@ namespace SELDANOR.WhaleRider.Lang.Lsp;
 //
 // TEXT DOCUMENT SYNC — CHANGE → DIAGNOSTICS
 //
+/// <summary>
+/// Refreshes the stored text on each edit and publishes a fresh diagnostics set for the
+/// document.
+/// </summary>
 public sealed class DidChangeHandler : IDidChangeTextDocumentHandler
 {
-    /// <summary>
-    /// Refreshes the stored text on each edit and publishes a fresh diagnostics set for the
-    /// document.
-    /// </summary>
     private readonly IRSLogger _logger;
     private readonly DocumentStore _documents;
     private readonly IDiagnosticsService _diagnostics;
