@@ -67,8 +67,8 @@ namespace SELDANOR.WhaleRider.Types.Definitions
                 // Example: first complied at 10:00, FOR 5 minutes, now 10:04 gives false, 10:05
                 // gives true.
                 return (now - FirstComplyTime.Value) is TimeSpan timePassed
-                    && Node.MinTimeToComply is TimeSpan _timePassed
-                    ? timePassed >= _timePassed
+                    && Node.MinTimeToComply is TimeSpan minTimeToComply
+                    ? timePassed >= minTimeToComply
                     : false;
             }
             return true;
