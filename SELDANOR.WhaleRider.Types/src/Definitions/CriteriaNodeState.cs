@@ -152,7 +152,7 @@ namespace SELDANOR.WhaleRider.Types.Definitions
 
             // Without StreakBarInterval every distinct timestamp is a new bucket, so each call
             // with a new time adds one.
-            var firstSeenTime = signalConfig.StreakBarInterval.HasValue
+            var bucketTime = signalConfig.StreakBarInterval.HasValue
                 ? TypeUtilities.RoundDown(time, signalConfig.StreakBarInterval.Value)
                 : time;
 
@@ -163,17 +163,17 @@ namespace SELDANOR.WhaleRider.Types.Definitions
                 SignalTracking[signal] = new SignalTrackingState
                 {
                     FirstSeenTime = time,
-                    LastBucketTime = firstSeenTime,
+                    LastBucketTime = bucketTime,
                     Count = 1
                 };
                 return;
             }
 
             // Repeated evaluations within the same bar do not lengthen the streak.
-            if (state.LastBucketTime == firstSeenTime)
+            if (state.LastBucketTime == bucketTime)
                 return;
 
-            state.LastBucketTime = firstSeenTime;
+            state.LastBucketTime = bucketTime;
             state.Count++;
         }
 
