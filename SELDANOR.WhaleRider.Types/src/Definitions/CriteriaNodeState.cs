@@ -59,8 +59,7 @@ namespace SELDANOR.WhaleRider.Types.Definitions
             }
 
             // Keeps the earliest comply time across calls; only the first success sets it.
-            DateTime firstComplyTime = FirstComplyTime ?? now;
-            FirstComplyTime ??= firstComplyTime;
+            FirstComplyTime ??= now;
 
             if (Node.MinTimeToComply is TimeSpan min)
             {
