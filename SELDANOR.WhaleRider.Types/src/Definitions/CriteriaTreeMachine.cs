@@ -49,7 +49,7 @@ public class CriteriaTreeMachine
         // sit in a pass snapshot.
         bool IsActiveRoute(RouteState route)
         {
-            return Routes.Any(dh => dh == route);
+            return Routes.Any(activeRoute => activeRoute == route);
         }
 
         if (root == null)
