@@ -88,27 +88,27 @@ public class CriteriaTreeMachine
             var abortPassRoutes = Routes
                 .ToArray();
 
-            foreach (var routeDef in abortPassRoutes)
+            foreach (var route in abortPassRoutes)
             {
-                if (!IsActiveRoute(routeDef))
+                if (!IsActiveRoute(route))
                 {
                     continue;
                 }
 
-                if (processedRoutes.Contains(routeDef))
+                if (processedRoutes.Contains(route))
                 {
                     continue;
                 }
 
-                var route = routeDef.Current;
-                var node = route.Node;
+                var nodeState = route.Current;
+                var node = nodeState.Node;
 
                 if (node.Effect != CriteriaEffect.ABORT)
                 {
                     continue;
                 }
 
-                var routeNodeKey = new RouteEvaluationKey(routeDef, node.Id);
+                var routeNodeKey = new RouteEvaluationKey(route, node.Id);
                 if (!evaluatedRouteNodes.Add(routeNodeKey))
                 {
                     continue;
@@ -116,17 +116,17 @@ public class CriteriaTreeMachine
 
                 // A timed-out route goes back to its own start node and is not evaluated again in
                 // this call.
-                if (route.EvaluateTimeout(now))
+                if (nodeState.EvaluateTimeout(now))
                 { // timeout
                     onReset?.Invoke(node);
 
-                    routeDef.Reset(now);
-                    processedRoutes.Add(routeDef);
+                    route.Reset(now);
+                    processedRoutes.Add(route);
                     continue;
                 }
 
                 var isRootNode = root.Id == node.Id;
-                if (!route.EvaluateComply(complianceChecker, signals, isEmptyComply, now, isRootNode))
+                if (!nodeState.EvaluateComply(complianceChecker, signals, isEmptyComply, now, isRootNode))
                 {
                     continue;
                 }
@@ -138,8 +138,8 @@ public class CriteriaTreeMachine
                 // restarted.
                 if (!parentByNodeId.TryGetValue(node.Id, out var parent))
                 {
-                    routeDef.Reset(now);
-                    processedRoutes.Add(routeDef);
+                    route.Reset(now);
+                    processedRoutes.Add(route);
                     branchProcessedThisPass = true;
                     passMadeProgress = true;
                     // Stops the pass after one abort, because the collapse changes the route list;
@@ -159,46 +159,46 @@ public class CriteriaTreeMachine
             // Advancing runs only in a pass where no abort fired.
             if (!branchProcessedThisPass)
             {
-                var routesDef = Routes
+                var advancePassRoutes = Routes
                 .ToArray();
 
                 bool cycleAgain = false;
-                foreach (var routeDef in routesDef)
+                foreach (var route in advancePassRoutes)
                 {
-                    if (!IsActiveRoute(routeDef))
+                    if (!IsActiveRoute(route))
                     {
                         continue;
                     }
 
-                    if (processedRoutes.Contains(routeDef))
+                    if (processedRoutes.Contains(route))
                     {
                         continue;
                     }
 
-                    var route = routeDef.Current;
-                    var node = route.Node;
+                    var nodeState = route.Current;
+                    var node = nodeState.Node;
 
                     if (node.Effect == CriteriaEffect.ABORT)
                     {
                         continue;
                     }
 
-                    var routeNodeKey = new RouteEvaluationKey(routeDef, node.Id);
+                    var routeNodeKey = new RouteEvaluationKey(route, node.Id);
                     if (!evaluatedRouteNodes.Add(routeNodeKey))
                     {
                         continue;
                     }
 
-                    if (route.EvaluateTimeout(now))
+                    if (nodeState.EvaluateTimeout(now))
                     { // timeout
                         onReset?.Invoke(node);
-                        routeDef.Reset(now);
-                        processedRoutes.Add(routeDef);
+                        route.Reset(now);
+                        processedRoutes.Add(route);
                         continue;
                     }
 
                     var isRootNode = root.Id == node.Id;
-                    if (!route.EvaluateComply(complianceChecker, signals, isEmptyComply, now, isRootNode))
+                    if (!nodeState.EvaluateComply(complianceChecker, signals, isEmptyComply, now, isRootNode))
                     {
                         continue;
                     }
@@ -207,10 +207,10 @@ public class CriteriaTreeMachine
 
                     // A terminal route stays at its node and counts as reached. It is not reset
                     // here.
-                    if (routeDef.IsTerminal)
+                    if (route.IsTerminal)
                     {
                         terminalReached = true;
-                        processedRoutes.Add(routeDef);
+                        processedRoutes.Add(route);
                         continue;
                     }
 
@@ -222,7 +222,7 @@ public class CriteriaTreeMachine
 
                     // The first child reuses this route and every other child gets a new route.
                     // For example, a node with 3 children leaves 3 routes.
-                    routeDef.Advance(children[0], now);
+                    route.Advance(children[0], now);
 
                     for (var i = 1; i < children.Length; i++)
                     {
