@@ -59,16 +59,15 @@ namespace SELDANOR.WhaleRider.Types.Definitions
             }
 
             // Keeps the earliest comply time across calls; only the first success sets it.
-            DateTime firstComplyTime = FirstComplyTime ?? now;
-            FirstComplyTime ??= firstComplyTime;
+            FirstComplyTime ??= now;
 
             if (Node.MinTimeToComply is TimeSpan min)
             {
                 // Example: first complied at 10:00, FOR 5 minutes, now 10:04 gives false, 10:05
                 // gives true.
                 return (now - FirstComplyTime.Value) is TimeSpan timePassed
-                    && Node.MinTimeToComply is TimeSpan _timePassed
-                    ? timePassed >= _timePassed
+                    && Node.MinTimeToComply is TimeSpan minTimeToComply
+                    ? timePassed >= minTimeToComply
                     : false;
             }
             return true;
@@ -152,7 +151,7 @@ namespace SELDANOR.WhaleRider.Types.Definitions
 
             // Without StreakBarInterval every distinct timestamp is a new bucket, so each call
             // with a new time adds one.
-            var firstSeenTime = signalConfig.StreakBarInterval.HasValue
+            var bucketTime = signalConfig.StreakBarInterval.HasValue
                 ? TypeUtilities.RoundDown(time, signalConfig.StreakBarInterval.Value)
                 : time;
 
@@ -163,17 +162,17 @@ namespace SELDANOR.WhaleRider.Types.Definitions
                 SignalTracking[signal] = new SignalTrackingState
                 {
                     FirstSeenTime = time,
-                    LastBucketTime = firstSeenTime,
+                    LastBucketTime = bucketTime,
                     Count = 1
                 };
                 return;
             }
 
             // Repeated evaluations within the same bar do not lengthen the streak.
-            if (state.LastBucketTime == firstSeenTime)
+            if (state.LastBucketTime == bucketTime)
                 return;
 
-            state.LastBucketTime = firstSeenTime;
+            state.LastBucketTime = bucketTime;
             state.Count++;
         }
 
