@@ -31,7 +31,7 @@ namespace SELDANOR.Framework.Messaging.Utils
         /// <summary>
         /// Every exception is logged and swallowed, so the caller never sees a failure.
         /// </summary>
-        public async Task RunAsync(QueueMessage message, CancellationToken cancalationToken)
+        public async Task RunAsync(QueueMessage message, CancellationToken cancellationToken)
         {
             try
             {
@@ -44,7 +44,7 @@ namespace SELDANOR.Framework.Messaging.Utils
                 }
 
                 // Run business
-                await RunBusinessLogic(message, cancalationToken);
+                await RunBusinessLogic(message, cancellationToken);
 
                 // Update group dedup info
                 _groupToLastMap[(message.GroupId, message.MessageType)] = message;
@@ -55,7 +55,7 @@ namespace SELDANOR.Framework.Messaging.Utils
             }
         }
 
-        private async Task RunBusinessLogic(QueueMessage queueMessage, CancellationToken cancalationToken)
+        private async Task RunBusinessLogic(QueueMessage queueMessage, CancellationToken cancellationToken)
         {
             // Deserialization comes before the handler lookup, so a bad payload is logged as a
             // failure even when no handler exists.
@@ -70,7 +70,7 @@ namespace SELDANOR.Framework.Messaging.Utils
 
             // Headers go as the only element of the argument array, so handlers read them at index
             // 0.
-            await businessLogicFunc(dataObject, cancalationToken, new object[] { headers });
+            await businessLogicFunc(dataObject, cancellationToken, new object[] { headers });
         }
 
         private object GetDataObject(QueueMessage queueMessage)

@@ -2,5 +2,5 @@ namespace SELDANOR.Framework.Messaging.Interface;
 
 public interface IMessageConsumer<T>
 {
-    Task RunAsync(T message, CancellationToken cancalationToken);
+    Task RunAsync(T message, CancellationToken cancellationToken);
 }
