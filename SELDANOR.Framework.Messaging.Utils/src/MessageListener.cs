@@ -273,7 +273,7 @@ namespace SELDANOR.Framework.Messaging.Utils
                     // A linger timer starts only when the buffer holds a partial batch and no
                     // timer is already pending. The first handle of a batch therefore fixes the 1
                     // s deadline.
-                    SetLiteringDelete(buffer, ref lingerTask, ref lingerCts, ct);
+                    SetLingeringDelete(buffer, ref lingerTask, ref lingerCts, ct);
 
                     // watiing for either new receipt handle or flush buffer after time
                     var readTask = reader.WaitToReadAsync(ct).AsTask();
@@ -297,7 +297,7 @@ namespace SELDANOR.Framework.Messaging.Utils
                             if (buffer.Count >= _maxConsumerBatchSize)
                             {
                                 await FlushDeleteBatchAsync(buffer, ct);
-                                ResetLiteringDelete(ref lingerTask, ref lingerCts);
+                                ResetLingeringDelete(ref lingerTask, ref lingerCts);
                             }
                         }
                         // loop back to start and recreate read task(it was consumed as winner) and if buffer still holds data, we recreate lingerTask for it
@@ -307,7 +307,7 @@ namespace SELDANOR.Framework.Messaging.Utils
                     // --- LINGER EXPIRED ---
                     try { await waitTask; } catch (OperationCanceledException) { /* reset */ }
 
-                    ResetLiteringDelete(ref lingerTask, ref lingerCts);
+                    ResetLingeringDelete(ref lingerTask, ref lingerCts);
 
                     if (buffer.Count > 0)
                         await FlushDeleteBatchAsync(buffer, ct);
@@ -318,7 +318,7 @@ namespace SELDANOR.Framework.Messaging.Utils
             }
             finally
             {
-                ResetLiteringDelete(ref lingerTask, ref lingerCts);
+                ResetLingeringDelete(ref lingerTask, ref lingerCts);
 
                 // Whatever is still buffered on exit, including after cancellation, is flushed
                 // with CancellationToken.None so that already handled messages are still deleted.
@@ -435,7 +435,7 @@ namespace SELDANOR.Framework.Messaging.Utils
         }
 
         // schedules a small delay to batch deletes that arrive shortly after
-        private void SetLiteringDelete(List<string> buffer, ref Task lingerTask, ref CancellationTokenSource lingerCts, CancellationToken ct)
+        private void SetLingeringDelete(List<string> buffer, ref Task lingerTask, ref CancellationTokenSource lingerCts, CancellationToken ct)
         {
             if (lingerTask == null && buffer.Count > 0 && buffer.Count < _maxConsumerBatchSize)
             {
@@ -444,10 +444,10 @@ namespace SELDANOR.Framework.Messaging.Utils
                 lingerTask = Task.Delay(Timeout.Infinite, lingerCts.Token);
             }
         }
-        private static void ResetLiteringDelete(ref Task lingerTask, ref CancellationTokenSource lingerCts)
+        private static void ResetLingeringDelete(ref Task lingerTask, ref CancellationTokenSource lingerCts)
         {
             // Cancelling ends any pending linger delay before its source is disposed and both
-            // references are cleared, which lets SetLiteringDelete start a fresh timer.
+            // references are cleared, which lets SetLingeringDelete start a fresh timer.
             try 
             { 
                 lingerCts?.Cancel(); 
