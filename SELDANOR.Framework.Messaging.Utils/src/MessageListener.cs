@@ -145,7 +145,7 @@ namespace SELDANOR.Framework.Messaging.Utils
 
             // This runs with CancellationToken.None because the listening token is already
             // cancelled by the time the loops end.
-            await GracefullShutdownAsync(ct: CancellationToken.None);
+            await GracefulShutdownAsync(ct: CancellationToken.None);
             await _logger.LogAsync(RSLogLevel.Info, "Ended message listener");
         }
 
@@ -398,7 +398,7 @@ namespace SELDANOR.Framework.Messaging.Utils
             }
         }
 
-        private async Task GracefullShutdownAsync(CancellationToken ct)
+        private async Task GracefulShutdownAsync(CancellationToken ct)
         {
             DateTime finishTime = DateTime.UtcNow;
             var gracefulShutdownDto = new GracefulShutdownEventDto
