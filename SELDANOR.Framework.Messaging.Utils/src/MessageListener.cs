@@ -55,13 +55,13 @@ namespace SELDANOR.Framework.Messaging.Utils
             // SQS long polling allows at most 20 seconds of wait.
             _waitTimeInSeconds = Math.Min(waitTimeSeconds, 20);
 
-            bool maxConsumerRequestsHigherThenTen = maxConsumerRequestsPerSec >= 10;
+            bool maxConsumerRequestsAtLeastTen = maxConsumerRequestsPerSec >= 10;
             // With 10 or more requests per second the bucket refills with a tenth of the rate,
             // using integer division, as often as the whole rate needs. For example, 25 gives 2
             // tokens every 80 ms. Below 10 it refills one token per interval, so 4 gives 1 token
             // every 250 ms.
-            TimeSpan rateLimiterReplenishTimes = (maxConsumerRequestsHigherThenTen) ? TimeSpan.FromMilliseconds(1000d * (maxConsumerRequestsPerSec / 10) / maxConsumerRequestsPerSec) : TimeSpan.FromMilliseconds(1000d / maxConsumerRequestsPerSec);
-            int rateLimiterTokensPerPeriod = (maxConsumerRequestsHigherThenTen) ? maxConsumerRequestsPerSec / 10 : 1;
+            TimeSpan rateLimiterReplenishTimes = (maxConsumerRequestsAtLeastTen) ? TimeSpan.FromMilliseconds(1000d * (maxConsumerRequestsPerSec / 10) / maxConsumerRequestsPerSec) : TimeSpan.FromMilliseconds(1000d / maxConsumerRequestsPerSec);
+            int rateLimiterTokensPerPeriod = (maxConsumerRequestsAtLeastTen) ? maxConsumerRequestsPerSec / 10 : 1;
 
             _rateLimiter = new TokenBucketRateLimiter(new TokenBucketRateLimiterOptions
             {
