@@ -182,9 +182,7 @@ namespace SELDANOR.Framework.Messaging.Utils
 
                 (Message, QueueMessage) result = default;
 
-                var receiveTask = _receivePipeline.ExecuteAsync(async token => await _SQSClient.ReceiveMessageAsync(request, token), ct);
-
-                ReceiveMessageResponse response = await receiveTask;
+                ReceiveMessageResponse response = await _receivePipeline.ExecuteAsync(async token => await _SQSClient.ReceiveMessageAsync(request, token), ct);
 
                 // An empty long poll or a non-OK status just starts the next poll. The loop ends
                 // only when cancellation is observed.
