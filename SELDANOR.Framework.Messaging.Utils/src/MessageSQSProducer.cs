@@ -69,7 +69,7 @@ namespace SELDANOR.Framework.Messaging.Utils
                     Delay = TimeSpan.FromSeconds(2),
                     ShouldHandle = new PredicateBuilder<SendMessageBatchResponse>().Handle<RequestThrottledException>()
                                                                                     .Handle<KmsThrottledException>()
-                                                                                    .Handle<AmazonSQSException>(ex => (int)ex.StatusCode >= 500 || ex.StatusCode == HttpStatusCode.TooManyRequests)
+                                                                                    .Handle<AmazonSQSException>(ex => ex.StatusCode >= HttpStatusCode.InternalServerError || ex.StatusCode == HttpStatusCode.TooManyRequests)
                                                                                     .HandleResult(r => r.HttpStatusCode == HttpStatusCode.TooManyRequests ||
                                                                                                        r.HttpStatusCode == HttpStatusCode.ServiceUnavailable ||
                                                                                                        r.HttpStatusCode == HttpStatusCode.InternalServerError)
