@@ -55,13 +55,13 @@ namespace SELDANOR.Framework.Messaging.Utils
             // SQS long polling allows at most 20 seconds of wait.
             _waitTimeInSeconds = Math.Min(waitTimeSeconds, 20);
 
-            bool maxConsumerRequestsHigherThenTen = maxConsumerRequestsPerSec >= 10;
+            bool maxConsumerRequestsAtLeastTen = maxConsumerRequestsPerSec >= 10;
             // With 10 or more requests per second the bucket refills with a tenth of the rate,
             // using integer division, as often as the whole rate needs. For example, 25 gives 2
             // tokens every 80 ms. Below 10 it refills one token per interval, so 4 gives 1 token
             // every 250 ms.
-            TimeSpan rateLimiterReplenishTimes = (maxConsumerRequestsHigherThenTen) ? TimeSpan.FromMilliseconds(1000d * (maxConsumerRequestsPerSec / 10) / maxConsumerRequestsPerSec) : TimeSpan.FromMilliseconds(1000d / maxConsumerRequestsPerSec);
-            int rateLimiterTokensPerPeriod = (maxConsumerRequestsHigherThenTen) ? maxConsumerRequestsPerSec / 10 : 1;
+            TimeSpan rateLimiterReplenishTimes = (maxConsumerRequestsAtLeastTen) ? TimeSpan.FromMilliseconds(1000d * (maxConsumerRequestsPerSec / 10) / maxConsumerRequestsPerSec) : TimeSpan.FromMilliseconds(1000d / maxConsumerRequestsPerSec);
+            int rateLimiterTokensPerPeriod = (maxConsumerRequestsAtLeastTen) ? maxConsumerRequestsPerSec / 10 : 1;
 
             _rateLimiter = new TokenBucketRateLimiter(new TokenBucketRateLimiterOptions
             {
@@ -145,7 +145,7 @@ namespace SELDANOR.Framework.Messaging.Utils
 
             // This runs with CancellationToken.None because the listening token is already
             // cancelled by the time the loops end.
-            await GracefullShutdownAsync(ct: CancellationToken.None);
+            await GracefulShutdownAsync(ct: CancellationToken.None);
             await _logger.LogAsync(RSLogLevel.Info, "Ended message listener");
         }
 
@@ -182,9 +182,7 @@ namespace SELDANOR.Framework.Messaging.Utils
 
                 (Message, QueueMessage) result = default;
 
-                var receiveTask = _receivePipeline.ExecuteAsync(async token => await _SQSClient.ReceiveMessageAsync(request, token), ct);
-
-                ReceiveMessageResponse response = await receiveTask;
+                ReceiveMessageResponse response = await _receivePipeline.ExecuteAsync(async token => await _SQSClient.ReceiveMessageAsync(request, token), ct);
 
                 // An empty long poll or a non-OK status just starts the next poll. The loop ends
                 // only when cancellation is observed.
@@ -273,7 +271,7 @@ namespace SELDANOR.Framework.Messaging.Utils
                     // A linger timer starts only when the buffer holds a partial batch and no
                     // timer is already pending. The first handle of a batch therefore fixes the 1
                     // s deadline.
-                    SetLiteringDelete(buffer, ref lingerTask, ref lingerCts, ct);
+                    SetLingeringDelete(buffer, ref lingerTask, ref lingerCts, ct);
 
                     // watiing for either new receipt handle or flush buffer after time
                     var readTask = reader.WaitToReadAsync(ct).AsTask();
@@ -297,7 +295,7 @@ namespace SELDANOR.Framework.Messaging.Utils
                             if (buffer.Count >= _maxConsumerBatchSize)
                             {
                                 await FlushDeleteBatchAsync(buffer, ct);
-                                ResetLiteringDelete(ref lingerTask, ref lingerCts);
+                                ResetLingeringDelete(ref lingerTask, ref lingerCts);
                             }
                         }
                         // loop back to start and recreate read task(it was consumed as winner) and if buffer still holds data, we recreate lingerTask for it
@@ -307,7 +305,7 @@ namespace SELDANOR.Framework.Messaging.Utils
                     // --- LINGER EXPIRED ---
                     try { await waitTask; } catch (OperationCanceledException) { /* reset */ }
 
-                    ResetLiteringDelete(ref lingerTask, ref lingerCts);
+                    ResetLingeringDelete(ref lingerTask, ref lingerCts);
 
                     if (buffer.Count > 0)
                         await FlushDeleteBatchAsync(buffer, ct);
@@ -318,7 +316,7 @@ namespace SELDANOR.Framework.Messaging.Utils
             }
             finally
             {
-                ResetLiteringDelete(ref lingerTask, ref lingerCts);
+                ResetLingeringDelete(ref lingerTask, ref lingerCts);
 
                 // Whatever is still buffered on exit, including after cancellation, is flushed
                 // with CancellationToken.None so that already handled messages are still deleted.
@@ -398,7 +396,7 @@ namespace SELDANOR.Framework.Messaging.Utils
             }
         }
 
-        private async Task GracefullShutdownAsync(CancellationToken ct)
+        private async Task GracefulShutdownAsync(CancellationToken ct)
         {
             DateTime finishTime = DateTime.UtcNow;
             var gracefulShutdownDto = new GracefulShutdownEventDto
@@ -435,7 +433,7 @@ namespace SELDANOR.Framework.Messaging.Utils
         }
 
         // schedules a small delay to batch deletes that arrive shortly after
-        private void SetLiteringDelete(List<string> buffer, ref Task lingerTask, ref CancellationTokenSource lingerCts, CancellationToken ct)
+        private void SetLingeringDelete(List<string> buffer, ref Task lingerTask, ref CancellationTokenSource lingerCts, CancellationToken ct)
         {
             if (lingerTask == null && buffer.Count > 0 && buffer.Count < _maxConsumerBatchSize)
             {
@@ -444,10 +442,10 @@ namespace SELDANOR.Framework.Messaging.Utils
                 lingerTask = Task.Delay(Timeout.Infinite, lingerCts.Token);
             }
         }
-        private static void ResetLiteringDelete(ref Task lingerTask, ref CancellationTokenSource lingerCts)
+        private static void ResetLingeringDelete(ref Task lingerTask, ref CancellationTokenSource lingerCts)
         {
             // Cancelling ends any pending linger delay before its source is disposed and both
-            // references are cleared, which lets SetLiteringDelete start a fresh timer.
+            // references are cleared, which lets SetLingeringDelete start a fresh timer.
             try 
             { 
                 lingerCts?.Cancel(); 
