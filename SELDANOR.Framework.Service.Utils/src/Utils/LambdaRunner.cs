@@ -15,14 +15,14 @@ namespace SELDANOR.Framework.Service.Utils.Utils
             _lambdaClient = new AmazonLambdaClient();
         }
 
-        public LambdaRunner(TimeSpan timeout, int maxErrrorRetry = 0)
+        public LambdaRunner(TimeSpan timeout, int maxErrorRetry = 0)
         {
             // MaxErrorRetry defaults to 0, so a failed invocation is not retried by the SDK.
             var config = new AmazonLambdaConfig
 
             {
                 Timeout = timeout,
-                MaxErrorRetry = maxErrrorRetry
+                MaxErrorRetry = maxErrorRetry
             };
             _lambdaClient = new AmazonLambdaClient(config);
         }
