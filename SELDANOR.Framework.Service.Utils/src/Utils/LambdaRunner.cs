@@ -43,10 +43,9 @@ namespace SELDANOR.Framework.Service.Utils.Utils
                 Payload = JsonConvert.SerializeObject(payload)
             };
             var response = await _lambdaClient.InvokeAsync(request);
-            var result = response.Payload is null
+            return response.Payload is null
                 ? null
                 : Encoding.UTF8.GetString(response.Payload.ToArray());
-            return result;
         }
     }
 }
