@@ -73,8 +73,7 @@ namespace SELDANOR.Framework.Service.Utils.Utils
             var response = await _amazonECSClient.RunTaskAsync(request);
             // First throws if no task was placed; such failures come back in the response, not as
             // exceptions.
-            var taskArn = response.Tasks.First().TaskArn;
-            return taskArn;
+            return response.Tasks.First().TaskArn;
         }
 
         public async Task StopAsync(string taskArn)
