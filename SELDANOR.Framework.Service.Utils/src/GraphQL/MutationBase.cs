@@ -84,8 +84,7 @@ namespace SELDANOR.Framework.Service.Utils.GraphQL
             // of other organizations.
             filter = CommonUtils.Join(filter, filterOrganizationId, BooleanOperator.And);
 
-            var entities = await this._dataStoreRepositoryFactory.Get<T>().DeleteAndGetAsync(filter).ToArrayAsync();
-            return entities;
+            return await this._dataStoreRepositoryFactory.Get<T>().DeleteAndGetAsync(filter).ToArrayAsync();
         }
     }
 }
