@@ -29,7 +29,7 @@ public sealed class JwtKeyEndpointAuthBuilder : IAuthBuilder
 	public void Build(IServiceCollection services)
 	{
 		services.AddSingleton(_jwksProvider);
-		AuthenticationServiceCollectionExtensions.AddAuthentication(services, "Bearer").AddJwtBearer(delegate (JwtBearerOptions options)
+		services.AddAuthentication("Bearer").AddJwtBearer(delegate (JwtBearerOptions options)
 		{
 			options.TokenValidationParameters = new TokenValidationParameters
 			{
