@@ -242,7 +242,7 @@ public static class LangCoreServices
     
     private static Lazy<ICompletionService>? _completionService;
     /// <summary>
-    /// The budgets are fixed by whichever call builds the service first. GetlanguageService passes
+    /// The budgets are fixed by whichever call builds the service first. GetLanguageService passes
     /// null for both, so if it runs first, any budgets given later are ignored.
     /// </summary>
     public static  ICompletionService GetCompletionService<T>(
@@ -282,7 +282,7 @@ public static class LangCoreServices
     /// The type T and indentUnit from the first call decide the schema builder, parser and
     /// completion settings for the whole process.
     /// </summary>
-    public static ILanguageService GetlanguageService<T>(IRSLogger logger, int indentUnit)
+    public static ILanguageService GetLanguageService<T>(IRSLogger logger, int indentUnit)
         where T : ISchemaBuilder
     {
         if(_languageService is not null)

@@ -8,7 +8,7 @@ var kind = Enum.Parse<DocumentKind>(args[0], ignoreCase: true);
 var yaml = File.ReadAllText(args[1]);
 
 var logger = new RSLog4NetLogger(100, 1000, "log4net.config", 1000);
-var language = LangCoreServices.GetlanguageService<WhaleRiderSchemaBuilder>(logger, 2);
+var language = LangCoreServices.GetLanguageService<WhaleRiderSchemaBuilder>(logger, 2);
 
 var compiled = language.Compile(kind, yaml);
 Console.WriteLine($"Compile: {compiled.Status}");

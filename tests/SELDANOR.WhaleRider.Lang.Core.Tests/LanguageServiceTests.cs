@@ -17,7 +17,7 @@ public class LanguageServiceTests
 {
     private static readonly RSLog4NetLogger Logger = new(100, 1000, "log4net.config", 1000);
     private static readonly ILanguageService Lang =
-        LangCoreServices.GetlanguageService<WhaleRiderSchemaBuilder>(Logger, 2);
+        LangCoreServices.GetLanguageService<WhaleRiderSchemaBuilder>(Logger, 2);
 
     private static readonly string TradePlan = File.ReadAllText("sample.trade-plan.yaml").Replace("\r\n", "\n");
     private static readonly SchemaNode TradePlanRoot =
