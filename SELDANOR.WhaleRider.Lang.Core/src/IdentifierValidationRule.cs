@@ -16,11 +16,10 @@ namespace SELDANOR.WhaleRider.Lang.Core
     public sealed class IdentifierValidationRule : IValidationRule
     {
         /// <summary>
-        /// These must match the token type numbers that ExpressionLexer generates. If the grammar
-        /// is reordered they change, and identifiers would silently stop being checked.
+        /// The token types that ExpressionLexer generates for identifiers and dots.
         /// </summary>
-        private const int IdentifierTokenType = 19;
-        private const int DotTokenType = 15;
+        private const int IdentifierTokenType = ExpressionLexer.IDENTIFIER;
+        private const int DotTokenType = ExpressionLexer.DOT;
 
         private readonly IRSLogger _logger;
         private readonly IExpressionIdentifierResolver _identifierResolver;

@@ -3,10 +3,8 @@
 // is the committed IExpressionVisitor.cs. Generated without a package: the classes live in the
 // global namespace.
 //
-// The code hard-codes token type numbers: DOT = 15 (IdentifierValidationRule) and IDENTIFIER = 19
-// (IdentifierValidationRule, CycleValidationRule). Parser rules therefore use no '...' literals
-// (they would become T__0.. and shift every number), there is no tokens{} section, and the lexer
-// rules below keep their order.
+// IdentifierValidationRule and CycleValidationRule compare token types with ExpressionLexer.DOT and
+// ExpressionLexer.IDENTIFIER, the token types numbered beside the lexer rules below.
 //
 // ExpressionTypeEvaluator reads the chain levels through orExpr(), andExpr(), equalityExpr(),
 // relationalExpr(), additiveExpr() and multiplicativeExpr(), and folds the equality, relational,
