@@ -236,16 +236,16 @@ namespace SELDANOR.WhaleRider.Lang.Core
 				if (IsIdentifierStart(current))
 				{
 					var start = index;
-					var text_ = ReadIdentifier(text, ref index);
+					var identifierText = ReadIdentifier(text, ref index);
 
 					// Only the exact uppercase forms AND and OR become operators; "and" stays an
 					// identifier.
-					if (KeywordOperators.Contains(text_))
+					if (KeywordOperators.Contains(identifierText))
 					{
 						tokens.Add(new ExpressionToken
 						{
 							Kind = ExpressionTokenKind.VALUE_OPERATOR,
-							Text = text_,
+							Text = identifierText,
 							StartIndex = start,
 							EndIndex = index
 						});
@@ -255,7 +255,7 @@ namespace SELDANOR.WhaleRider.Lang.Core
 						tokens.Add(new ExpressionToken
 						{
 							Kind = ExpressionTokenKind.IDENTIFIER,
-							Text = text_,
+							Text = identifierText,
 							StartIndex = start,
 							EndIndex = index
 						});
