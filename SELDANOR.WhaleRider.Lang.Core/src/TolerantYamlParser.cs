@@ -189,7 +189,7 @@ public sealed class TolerantYamlParser
                     YamlNodeVariant nestedVariant =
                         _classifier.Classify(nested);
 
-                    YamlNode articleKv =
+                    YamlNode inlineNode =
                         new YamlNode
                         {
                             Line = i,
@@ -202,7 +202,7 @@ public sealed class TolerantYamlParser
 
                     AttachByIndent(
                         stack,
-                        articleKv,
+                        inlineNode,
                         diagnostics);
                 }
             }
