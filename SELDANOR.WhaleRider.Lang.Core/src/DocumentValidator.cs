@@ -13,11 +13,11 @@ public sealed class DocumentValidator : IDocumentValidator
     /// copied to a list once, so the enumerable is read only here.
     /// </summary>
     public DocumentValidator(IRSLogger logger,
-        IEnumerable<IValidationRule> rules, ValidationPass[] PassOrder)
+        IEnumerable<IValidationRule> rules, ValidationPass[] passOrder)
     {
         _logger = logger;
         _rules = rules.ToList();
-        _passOrder = PassOrder;
+        _passOrder = passOrder;
     }
 
     /// <summary>
