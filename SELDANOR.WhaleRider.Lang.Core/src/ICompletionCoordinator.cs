@@ -4,5 +4,5 @@ namespace  SELDANOR.WhaleRider.Lang.Core;
 /// </summary>
 public interface ICompletionCoordinator
 {
-    IEnumerable<OmniSharp.Extensions.LanguageServer.Protocol.Models.CompletionItem> Complete(SchemaBindingContext bindingResult, OmniSharp.Extensions.LanguageServer.Protocol.Models.Position cursor);
+    IEnumerable<OmniSharp.Extensions.LanguageServer.Protocol.Models.CompletionItem> Complete(SchemaBindingContext bindingContext, OmniSharp.Extensions.LanguageServer.Protocol.Models.Position cursor);
 }
