@@ -7,5 +7,5 @@ using SELDANOR.WhaleRider.Types.Definitions;
 /// </summary>
 public interface IIndicatorDomainResolver
 {
-    DataDomain? Resolve(SchemaBinding indicatorItemFieldBinding);
+    DataDomain? Resolve(SchemaBinding indicatorItemBinding);
 }
