@@ -192,11 +192,11 @@ namespace SELDANOR.WhaleRider.Lang.Core
         /// <summary>
         /// Resolves binding + semantic owner
         /// </summary>
-        private (SchemaBinding? Binding, YamlNode? Owner) ResolveBinding(SchemaBindingContext result, YamlNode currentNode)
+        private (SchemaBinding? Binding, YamlNode? Owner) ResolveBinding(SchemaBindingContext bindingContext, YamlNode currentNode)
         {
             _logger.Log(RSLogLevel.FULL_DEBUG, $"[SCCR] ResolveBinding START | CurrentLine={currentNode.Line}");
 
-            if (result.ByLine.TryGetValue(currentNode.Line, out IReadOnlyList<SchemaBinding> bindingsOnLine))
+            if (bindingContext.ByLine.TryGetValue(currentNode.Line, out IReadOnlyList<SchemaBinding> bindingsOnLine))
             {
                 // Bindings for the exact cursor node sort before other bindings on the same line;
                 // among the rest, the original order is kept.
@@ -206,7 +206,7 @@ namespace SELDANOR.WhaleRider.Lang.Core
                 {
                     _logger.Log(RSLogLevel.FULL_DEBUG, "[SCCR] ResolveBinding | BestOnLine Schema=" + best.SchemaNode!.Name);
 
-                    SchemaBinding? refined = _bindingRefiner.Refine(new SchemaRefinementContext { BaseBinding = best, OwnerNode = currentNode, BindingContext = result });
+                    SchemaBinding? refined = _bindingRefiner.Refine(new SchemaRefinementContext { BaseBinding = best, OwnerNode = currentNode, BindingContext = bindingContext });
 
                     if (refined?.SchemaNode != null)
                     {
@@ -222,7 +222,7 @@ namespace SELDANOR.WhaleRider.Lang.Core
 
             while (node != null)
             {
-                if (result.ByLine.TryGetValue(node.Line, out IReadOnlyList<SchemaBinding> bindings))
+                if (bindingContext.ByLine.TryGetValue(node.Line, out IReadOnlyList<SchemaBinding> bindings))
                 {
                     SchemaBinding? match = bindings.FirstOrDefault(b => b.YamlNode == node && b.SchemaNode != null);
 
@@ -232,7 +232,7 @@ namespace SELDANOR.WhaleRider.Lang.Core
 
                         // The refiner still gets the cursor node as owner, but the ancestor is
                         // returned as the semantic owner.
-                        SchemaBinding? refined = _bindingRefiner.Refine( new SchemaRefinementContext { BaseBinding = match, OwnerNode = currentNode, BindingContext = result });
+                        SchemaBinding? refined = _bindingRefiner.Refine( new SchemaRefinementContext { BaseBinding = match, OwnerNode = currentNode, BindingContext = bindingContext });
 
                         if (refined?.SchemaNode != null)
                         {
@@ -246,12 +246,12 @@ namespace SELDANOR.WhaleRider.Lang.Core
                 node = node.Parent;
             }
 
-            if (result.Root?.SchemaNode != null)
+            if (bindingContext.Root?.SchemaNode != null)
             {
-                _logger.Log(RSLogLevel.FULL_DEBUG, "[SCCR] ResolveBinding | Falling back to Root Schema=" + result.Root.SchemaNode.Name);
+                _logger.Log(RSLogLevel.FULL_DEBUG, "[SCCR] ResolveBinding | Falling back to Root Schema=" + bindingContext.Root.SchemaNode.Name);
 
                 // The root fallback skips refinement.
-                return (result.Root, result.Root.YamlNode);
+                return (bindingContext.Root, bindingContext.Root.YamlNode);
             }
 
             _logger.Log(RSLogLevel.FULL_DEBUG, "[SCCR] ResolveBinding END | No binding found");
