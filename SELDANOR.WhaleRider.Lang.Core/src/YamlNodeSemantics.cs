@@ -229,8 +229,7 @@ public static class YamlNodeSemantics
         // Case 1: KEY_COLON_VALUE → take everything after the first ":"
         if (node.Variant == YamlNodeVariant.KEY_COLON_VALUE)
         {
-            string txt = raw;
-            int colonIdx = txt.IndexOf(':');
+            int colonIdx = raw.IndexOf(':');
             if (colonIdx < 0)
                 return null;
 
@@ -239,16 +238,16 @@ public static class YamlNodeSemantics
             int valueStart = colonIdx + 1;
 
             // Skip leading whitespace
-            while (valueStart < txt.Length && char.IsWhiteSpace(txt[valueStart]))
+            while (valueStart < raw.Length && char.IsWhiteSpace(raw[valueStart]))
                 valueStart++;
 
-            if (valueStart >= txt.Length)
+            if (valueStart >= raw.Length)
                 return null;
 
-            int valueEnd = txt.Length;
+            int valueEnd = raw.Length;
 
             // Trim trailing whitespace
-            while (valueEnd > valueStart && char.IsWhiteSpace(txt[valueEnd - 1]))
+            while (valueEnd > valueStart && char.IsWhiteSpace(raw[valueEnd - 1]))
                 valueEnd--;
 
             if (valueEnd <= valueStart)
@@ -263,11 +262,9 @@ public static class YamlNodeSemantics
         // Case 2: scalar node (e.g. "myVariable")
         if (VariantUtils.IsScalar(node))
         {
-            string txt = raw;
-
             // Skip leading indentation
-            string trimmed = txt.TrimStart();
-            int indentOffset = txt.Length - trimmed.Length;
+            string trimmed = raw.TrimStart();
+            int indentOffset = raw.Length - trimmed.Length;
 
             // Skip trailing whitespace
             int endTrimmed = trimmed.Length;
