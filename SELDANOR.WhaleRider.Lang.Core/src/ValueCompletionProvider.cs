@@ -18,9 +18,9 @@ namespace SELDANOR.WhaleRider.Lang.Core
 		/// <summary>
 		/// Initializes a new instance of the <see cref="ValueCompletionProvider"/> class.
 		/// </summary>
-		/// <param name="logger">SYSTEM_MESSAGE: REQUIRED - Injected framework logger.</param>
-		/// <param name="identifierResolver">SYSTEM_MESSAGE: REQUIRED - Expression identifier resolver.</param>
-		/// <param name="expressionCompletionService">SYSTEM_MESSAGE: REQUIRED - Shared expression completion service.</param>
+		/// <param name="logger">Injected framework logger.</param>
+		/// <param name="identifierResolver">Expression identifier resolver.</param>
+		/// <param name="expressionCompletionService">Shared expression completion service.</param>
 		public ValueCompletionProvider(
 			IRSLogger logger,
 			IExpressionIdentifierResolver identifierResolver,
@@ -34,8 +34,8 @@ namespace SELDANOR.WhaleRider.Lang.Core
 		/// <summary>
 		/// Emits value completions for the active schema node.
 		/// </summary>
-		/// <param name="context">SYSTEM_MESSAGE: REQUIRED - Shared completion request context.</param>
-		/// <returns>SYSTEM_MESSAGE: REQUIRED - Zero or more LSP completion items.</returns>
+		/// <param name="context">Shared completion request context.</param>
+		/// <returns>Zero or more LSP completion items.</returns>
 		public IEnumerable<CompletionItem> Provide(CompletionRequestContext context)
 		{
 			var schemaNode = context.Binding?.SchemaNode;
