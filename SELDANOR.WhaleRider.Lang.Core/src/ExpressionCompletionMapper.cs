@@ -13,7 +13,7 @@ namespace SELDANOR.WhaleRider.Lang.Core
             if (result == null)
                 yield break;
 
-            // Structural tokens (IF, THEN, etc.)
+            // Structural tokens (parentheses)
             if (result.StructuralTokens != null)
             {
                 foreach (var token in result.StructuralTokens)
