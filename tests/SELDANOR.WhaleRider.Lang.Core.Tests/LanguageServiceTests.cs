@@ -76,7 +76,6 @@ public class LanguageServiceTests
         { DocumentKind.BROKER_EXECUTION, "NAME: be1\nACCOUNT_ID: acc1\nSTRATEGIES:\n  - STRATEGY_ID: s1\n" },
     };
 
-    // J4
     [Theory, MemberData(nameof(ValidDocuments))]
     public void EachKindCompilesToAManifestHashedOverItsCanonicalJson(DocumentKind kind, string yaml)
     {
@@ -91,7 +90,6 @@ public class LanguageServiceTests
         Assert.Contains("\"Name\":", artifacts.CanonicalJson);
     }
 
-    // J4
     [Theory]
     [InlineData("SIDE: LONG\n", "SIDE: LONG\nFOO: 1\n", ValidationCode.UNKNOWN_KEY, "2:0-2:3")]
     [InlineData("    IF: up", "    FOR: 1D", ValidationCode.MISSING_REQUIRED_FIELD, "22:2-22:7")]
@@ -137,7 +135,6 @@ public class LanguageServiceTests
         Assert.Equal(("tp1", TimeSpan.FromDays(5)), (plan.Name, plan.Risk.HoldingMaxPeriod));
     }
 
-    // J5
     [Theory]
     [InlineData("close_px >", ValidationCode.INVALID_EXPRESSION_SYNTAX, "20:18-20:18")]
     [InlineData("close_px + 1", ValidationCode.INVALID_EXPRESSION_TYPE, "20:8-20:20")]
@@ -155,7 +152,7 @@ public class LanguageServiceTests
         Assert.Contains("Open", Labels(Lang.GetNextCompletions(DocumentKind.TRADE_PLAN, TradePlan[..TradePlan.IndexOf("Close")])));
     }
 
-    // J5: derived indicators measure other indicators; a loop among them is a cycle.
+    // Derived indicators measure other indicators; a loop among them is a cycle.
     [Fact]
     public void DerivedIndicatorsCompileUnlessTheyReferToEachOtherInACycle()
     {
@@ -165,7 +162,6 @@ public class LanguageServiceTests
         Assert.Equal(ValidationCode.CIRCULAR_REFERENCE, Assert.Single(response.Diagnostics).Code);
     }
 
-    // J6
     [Fact]
     public void SchemaExportListsTheKindsAndEachKindsFields()
     {
@@ -192,7 +188,6 @@ public class LanguageServiceTests
     public void ATypeWithNoSchemaFieldsExportsAnEmptyFieldList() =>
         Assert.Empty(new LanguageSchemaExporter().Export(typeof(object)).Fields);
 
-    // J7
     [Fact]
     public void CompletionOffersKeysValuesSequenceItemsAndExpressionTokens()
     {

@@ -28,7 +28,7 @@ public class LspProgramTests
         }
     }
 
-    // J1, J17: diagnostics over stdio; nothing but LSP frames on stdout, the log in the file log4net.config names.
+    // Diagnostics over stdio; nothing but LSP frames on stdout, the log in the file log4net.config names.
     [Fact]
     public async Task StdioPublishesDiagnosticsAndEndsAfterShutdownAndExit()
     {
@@ -63,7 +63,7 @@ public class LspProgramTests
         Assert.Contains("INFO  Web listener service Stopped", log);
     }
 
-    // J2: each document is opened as a new trade plan and completed at the end of the given line; SIGTERM stops it.
+    // Each document is opened as a new trade plan and completed at the end of the given line; SIGTERM stops it.
     [Fact]
     public async Task CompletionOffersMissingKeysValuesAndExpressionTokens()
     {
@@ -97,7 +97,7 @@ public class LspProgramTests
         Assert.Equal(0, program.ExitCode);
     }
 
-    // J3: a server session per socket at the configured port and path, the health check answering, SIGTERM ending it.
+    // A server session per socket at the configured port and path, the health check answering, SIGTERM ending it.
     [Fact]
     public async Task WebSocketServesASessionPerSocketWithTheHealthCheckUntilSigterm()
     {
